@@ -1,0 +1,17 @@
+namespace SolroVio.Tutorial
+{
+    /// <summary>
+    /// Same members as SolroVio.ENUM_CAIState but a distinct type, and the using directives decide
+    /// which one binds.
+    /// </summary>
+    public enum ENUM_CAIState
+    {
+        Init,       // 초기화
+        PreIdle,    // 가만히 있기
+        ActIdle,    // 움직이기
+        PreWander,  // 배회하기
+        ActWander,  // 움직이기
+        PreLeave,   // 떠나기 준비
+        Leave       // 떠나기
+    }
+}

@@ -1,0 +1,10 @@
+namespace SolroVio
+{
+    /// <summary>
+    /// One tutorial text row looked up by ID.
+    /// </summary>
+    public class TutorialPreset : Preset<TutorialPreset>
+    {
+        public string text;
+    }
+}
