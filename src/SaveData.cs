@@ -186,7 +186,7 @@ public class TutorialData : ISaveData
     {
         if (isLoading) return;
         isLoading = true;
-        State = Load(hash + "TutorialState", (int)SolroVio.Tutorial.TutorialState.InitState);
+        State = Load(hash + "TutorialState", (int)SolroVio.Tutorial.TutorialState.Level_1);
         isLoading = false;
     }
 }

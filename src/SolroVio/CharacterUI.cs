@@ -124,8 +124,8 @@ namespace SolroVio
             // 將時間台詞加入資料庫
             string timeText = timeIndex != -1 ? clerk.TimeTalks[clothIndex][timeIndex] : "阿~~~現在到底是幾點啊~~~~~";
             talks.Add(timeText);
-            clips.Add(clerk.TimeTalkVoices[clothIndex][timeIndex]);
-            sprits.Add(clerk.TimeTalkSprites[clothIndex][timeIndex]);
+            clips.Add(timeIndex != -1 ? clerk.TimeTalkVoices[clothIndex][timeIndex] : null);
+            sprits.Add(timeIndex != -1 ? clerk.TimeTalkSprites[clothIndex][timeIndex] : clerkImage.sprite);
 
             // 一般台詞資料庫加入
             for (int i = 0; i < clerk.Talks[clothIndex].Length; i++)

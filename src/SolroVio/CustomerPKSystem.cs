@@ -248,7 +248,7 @@ namespace SolroVio
         protected void SetReward()
         {
             // Apologizing grants no coin, exp or love; it only adds one to the apologize count.
-            if (game.IsType == BossType.Apologize)
+            if (game.IsType == MiniGameType.Apologize)
             {
                 // 謝罪回数の増加
                 MonoInstance<GameManager>.GetInstance().SaveSystem.AddApologizeCount(1);
@@ -311,7 +311,7 @@ namespace SolroVio
         {
             // An apologize skips the delay and notifies BossTalkAfter on its first frame in this
             // state.
-            if (delayTime > 0.0f && game.IsType != BossType.Apologize)
+            if (delayTime > 0.0f && game.IsType != MiniGameType.Apologize)
             {
                 delayTime -= UnityEngine.Time.deltaTime;
             }
@@ -334,7 +334,7 @@ namespace SolroVio
             
             // An apologize ends through ApologizeEvent without the reward screen; other games open
             // the reward UI after the talk.
-            if (game.IsType == BossType.Apologize)
+            if (game.IsType == MiniGameType.Apologize)
             {
                 MonoInstance<GameManager>.GetInstance().CallTalkSystem(
                     bossTalkHash,

@@ -51,6 +51,7 @@ namespace SolroVio.Tutorial
             addCustomerButton = rootUI.transform.parent.Find("AddCustomer").gameObject;
             //填滿的特效
             addCustomerAmountImage = addCustomerButton.transform.Find("Value").GetComponent<Image>();
+            addCustomerButton.transform.Find("Button").GetComponent<Button>().onClick.AddListener(AddCustomerEvent);
 
             //訂閱事件
             //訂閱BOSS出現的事件：當Boss出現後，則不讓MenuToggleButton接收點擊

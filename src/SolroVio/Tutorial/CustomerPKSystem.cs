@@ -74,7 +74,7 @@ namespace SolroVio.Tutorial
             // utageパラメーターはじめ
             MonoInstance<GameManager>.GetInstance().SetUtageParameter( "IsWin", false );
             // ゲームの種類
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)ENUM_BossGame.isApologizePK );
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)MiniGameType.Apologize );
 
             // No Update case handles BossAppearAnim, and enable is still false. Nothing advances
             // until BossTalkBefore is notified.
@@ -124,7 +124,7 @@ namespace SolroVio.Tutorial
             enable = true;
             state = PKState.PKing;
             // ゲームの種類
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)ENUM_BossGame.isTouchPK );
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)MiniGameType.Touch );
 
             // Each Select handler enables updates, enters PKing and builds a fresh game.
             game = new TouchGame( bossID );
@@ -135,7 +135,7 @@ namespace SolroVio.Tutorial
             enable = true;
             state = PKState.PKing;
             // ゲームの種類
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)ENUM_BossGame.isTouchPlusPK );
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)MiniGameType.TouchPlus );
 
             game = new TouchPlusGame( bossID );
         }
@@ -145,7 +145,7 @@ namespace SolroVio.Tutorial
             enable = true;
             state = PKState.PKing;
             // ゲームの種類
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)ENUM_BossGame.isApologizePK );
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter( "GameType", (int)MiniGameType.Apologize );
             
             game = new ApologizeGame();
         }
@@ -228,7 +228,7 @@ namespace SolroVio.Tutorial
         {
             // The apologize game always adds one apologize count, win or lose. The other games
             // grant a reward only on a win.
-            if( game.IsType == ENUM_BossGame.isApologizePK )
+            if( game.IsType == MiniGameType.Apologize )
             {
                 MonoInstance<GameManager>.GetInstance().SaveSystem.AddApologizeCount(1);
             }
@@ -285,7 +285,7 @@ namespace SolroVio.Tutorial
         protected void PKEndDelayUpdate()
         {
             // The apologize game skips the end delay and goes straight to the closing talk.
-            if ( delayTime > 0.0f && game.IsType != ENUM_BossGame.isApologizePK )
+            if ( delayTime > 0.0f && game.IsType != MiniGameType.Apologize )
             {
                 delayTime -= Time.deltaTime;
             }
@@ -305,7 +305,7 @@ namespace SolroVio.Tutorial
 
             var id = TALK_HASH_A + bossID.ToString();
             // The apologize talk ends in ApologizeEvent. The other games end in OpenRewardUI.
-            if( game.IsType == ENUM_BossGame.isApologizePK ) { MonoInstance<GameManager>.GetInstance().CallTalkSystem( id, ApologizeEvent ); }
+            if( game.IsType == MiniGameType.Apologize ) { MonoInstance<GameManager>.GetInstance().CallTalkSystem( id, ApologizeEvent ); }
             else { MonoInstance<GameManager>.GetInstance().CallTalkSystem( id, OpenRewardUI ); }
         }
 

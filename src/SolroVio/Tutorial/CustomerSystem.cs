@@ -117,7 +117,7 @@ namespace SolroVio.Tutorial
             OnClickObjects.Add(createdCustomer);
             // Recording the ID in save data lets LoadPreviousCustomerIDsData rebuild the
             // customers; a failed creation records nothing.
-            MonoInstance<GameManager>.GetInstance().SaveSystem.NowCustomerIDsData.IDs.Add(id);
+            MonoInstance<GameManager>.GetInstance().SaveSystem.NowCustomerIDsData.Add(id);
             return createdCustomer;
         }
         // お客様プリセットの更新（現在の値で）
