@@ -1,0 +1,161 @@
+/*
+ * The shop screen. The in-app products and the cat-money packs are buttons that carry an IAPModel
+ * with their product id; the model keeps each button's price (through IAPManager), owned mark and
+ * interactable state current whenever the screen is enabled, and its Buy methods start the
+ * purchase. The product names and texts come from ShopPreset 1 to 4. Below them the items show
+ * their counts from ItemData, and a signboard (Kanban) can be used from here: it is spent and
+ * starts the customer rush through observerEvent.KanbanEffectStart, which TimeSystem and
+ * BGCanvasSystem run.
+ */
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SolroVio
+{
+    public class ShopUI : IUserInterface
+    {
+        private Text kanbanCount;
+        private Text coffeeBeanCount;
+        private Text cakeCount;
+        private Button useKanbanButton;
+
+        /// <summary>
+        /// True from a signboard's use until its rush ends, so a second one is not wasted on a
+        /// running rush.
+        /// </summary>
+        private bool kanbanEffect;
+
+        private Action onKanbanEffectStart;
+        private Action onKanbanEffectEnd;
+
+        public ShopUI() { }
+
+        public override void Initialize(GameObject canvas)
+        {
+            rootUI = canvas.transform.Find("ShopUI").gameObject;
+            Transform group = rootUI.transform.Find("UIGroup");
+
+            // 內購商品
+            SetProduct(group.Find("Products/CatCafeSet"), 1, model => model.BuyCatCafeSet1());
+            SetProduct(group.Find("Products/RemoveAds"), 2, model => model.BuyRemoveAds());
+            SetProduct(group.Find("Products/NoBoss"), 3, model => model.BuyNoBoss());
+            SetProduct(group.Find("Products/AddTap"), 4, model => model.BuyAddTap());
+
+            // 貓幣
+            SetCatMoneyPack(group.Find("CatMoney/Pack50"), 50);
+            SetCatMoneyPack(group.Find("CatMoney/Pack120"), 120);
+            SetCatMoneyPack(group.Find("CatMoney/Pack225"), 225);
+            SetCatMoneyPack(group.Find("CatMoney/Pack500"), 500);
+
+            // 道具
+            kanbanCount = SetItem(group.Find("Items/Kanban"), 1, RewardType.Kanban);
+            coffeeBeanCount = SetItem(group.Find("Items/CoffeeBean"), 2, RewardType.CoffeeBean);
+            cakeCount = SetItem(group.Find("Items/Cake"), 3, RewardType.Cake);
+
+            useKanbanButton = group.Find("Items/Kanban/UseBtn").GetComponent<Button>();
+            useKanbanButton.onClick.AddListener(UseKanban);
+
+            onKanbanEffectStart = () => { kanbanEffect = true; UpdateItems(); };
+            onKanbanEffectEnd = () => { kanbanEffect = false; UpdateItems(); };
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Register(onKanbanEffectStart);
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Register(onKanbanEffectEnd);
+
+            SetBGCloseButton();
+
+            Hide(false);
+        }
+
+        public override void Release()
+        {
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Remove(onKanbanEffectStart);
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Remove(onKanbanEffectEnd);
+        }
+
+        /// <summary>
+        /// The IAPModel's own checks run on enable, so showing the screen refreshes the prices and
+        /// owned marks; the item counts are redrawn here.
+        /// </summary>
+        public override void Show(bool FadeIn = false, bool moveUp = false)
+        {
+            base.Show(FadeIn, moveUp);
+            UpdateItems();
+        }
+
+        private void SetProduct(Transform product, int shopPresetID, Action<IAPModel> buy)
+        {
+            ShopPreset preset = Preset<ShopPreset>.Find(shopPresetID);
+            product.Find("Name").GetComponent<Text>().text = preset.name;
+            product.Find("Introduction").GetComponent<Text>().text = preset.introduction;
+
+            IAPModel model = SetModel(product);
+            product.GetComponent<Button>().onClick.AddListener(() =>
+            {
+                Singleton<AudioController>.Instance.PlayOneShot("SE12");
+                buy(model);
+            });
+        }
+
+        private void SetCatMoneyPack(Transform pack, int count)
+        {
+            pack.Find("Name").GetComponent<Text>().text = string.Format(Preset<SystemPreset>.Find(56).text, count.ToString());
+
+            IAPModel model = SetModel(pack);
+            pack.GetComponent<Button>().onClick.AddListener(() =>
+            {
+                Singleton<AudioController>.Instance.PlayOneShot("SE12");
+                model.BuyCatMoney(count);
+            });
+        }
+
+        /// <summary>
+        /// Points the button's IAPModel at its price text and owned mark when they are not set yet.
+        /// </summary>
+        private IAPModel SetModel(Transform button)
+        {
+            IAPModel model = button.GetComponent<IAPModel>();
+            if (model.priceText == null)
+            {
+                model.priceText = button.Find("Price").GetComponent<Text>();
+            }
+            if (model.isSlae == null)
+            {
+                model.isSlae = button.Find("Sold").gameObject;
+            }
+            return model;
+        }
+
+        private Text SetItem(Transform item, int itemPresetID, RewardType type)
+        {
+            ItemPreset preset = Preset<ItemPreset>.Find(itemPresetID);
+            item.Find("Name").GetComponent<Text>().text = preset.name;
+            item.Find("Introduction").GetComponent<Text>().text = preset.introduction;
+            Image icon = item.Find("Icon").GetComponent<Image>();
+            icon.sprite = MonoInstance<MainManager>.GetInstance().Factory.GetRewardSprite(type, icon);
+            return item.Find("Count").GetComponent<Text>();
+        }
+
+        private void UpdateItems()
+        {
+            ItemData itemData = MonoInstance<GameManager>.GetInstance().SaveSystem.itemData;
+            kanbanCount.text = itemData.Kanban.ToString();
+            coffeeBeanCount.text = itemData.CoffeeBeans.ToString();
+            cakeCount.text = itemData.Cake.ToString();
+            useKanbanButton.interactable = itemData.Kanban > 0 && !kanbanEffect;
+        }
+
+        private void UseKanban()
+        {
+            Singleton<AudioController>.Instance.PlayOneShot("SE12");
+            if (kanbanEffect) return;
+            SaveSystem saveSystem = MonoInstance<GameManager>.GetInstance().SaveSystem;
+            if (saveSystem.itemData.Kanban <= 0) return;
+
+            saveSystem.AddKanban(-1);
+            UpdateItems();
+            // Back to the café, so the rush of customers is seen.
+            MonoInstance<MainManager>.GetInstance().OpenUI(UIState.eCharacterUI);
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Notify();
+        }
+    }
+}
