@@ -405,7 +405,7 @@ public class SaveSystem
             CharacterUI gm = Core.GetUI<CharacterUI>();
 
             // The level-up dialog is queued so it waits behind any dialog already showing.
-            gm.EnqueueDialogue(() =>
+            gm?.EnqueueDialogue(() =>
             {
                 Singleton<AudioController>.Instance.PlayOneShot("SE06");
                 string levelupstr = string.Format(Preset<SystemPreset>.Find(9).text, levelUp.ToString());
