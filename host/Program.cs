@@ -84,7 +84,7 @@ namespace Host {
 
         // Like GameObject.Find, but "*" matches any name, and an active object that takes raycasts is preferred when
         // several share a path (customers are named by their ID).
-        static GameObject Find(string path) {
+        public static GameObject Find(string path) {
             string[] parts = path.Split('/');
             foreach (GameObject root in Engine.Roots) {
                 GameObject hit = Walk(root.transform, parts, 0);
