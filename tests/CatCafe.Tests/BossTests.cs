@@ -53,9 +53,7 @@ namespace CatCafe.Tests {
                 // Bosses come from level 2.
                 game.Save.playerData.Level = 2;
                 game.Save.playerData.SaveLevel();
-                game.Restart();
-                game.WaitFor(() => game.Scene == "MainScene");
-                game.Wait(1f);
+                game.RestartInCafe();
 
                 TapDownToBoss(game);
                 game.WaitFor(() => game.Active("UICanvas/BossAppearUI"), 8);
@@ -92,8 +90,7 @@ namespace CatCafe.Tests {
                 Assert.False(game.Active("UICanvas/CustomerPKUI"));
                 Assert.False(MonoInstance<MainManager>.GetInstance().bossAppear);
 
-                game.Restart();
-                game.WaitFor(() => game.Scene == "MainScene");
+                game.RestartInCafe(0f);
                 Assert.Equal(1, game.Save.DefeatCountData[boss - 1].DefeatCount);
                 Assert.True(game.Save.DefeatCountData[boss - 1].HasAppeared);
                 Assert.Equal(money + reward.successMoney, game.Save.playerData.Money);
@@ -192,7 +189,7 @@ namespace CatCafe.Tests {
                 Assert.Equal(2, player.ApologizeLevel);
                 Assert.Equal(0, player.ApologizeCount);
                 Assert.True(game.Active(Dialog + "TitleText"));
-                Assert.Equal(string.Format(Preset<SystemPreset>.Find(9).text, 2), game.Text(Dialog + "TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(9), 2), game.Text(Dialog + "TitleText"));
                 game.Tap(Dialog + "Button1");
                 Assert.False(game.Active(Dialog + "TitleText"));
 
@@ -208,8 +205,7 @@ namespace CatCafe.Tests {
                 Assert.Equal(Preset<ApologizePreset>.Find(last).time, player.ApologizeCount);
                 Assert.False(game.Active(Dialog + "TitleText"));
 
-                game.Restart();
-                game.WaitFor(() => game.Scene == "MainScene");
+                game.RestartInCafe(0f);
                 Assert.Equal(last, game.Save.playerData.ApologizeLevel);
                 Assert.Equal(Preset<ApologizePreset>.Find(last).time, game.Save.playerData.ApologizeCount);
             }
@@ -227,9 +223,7 @@ namespace CatCafe.Tests {
                     game.Save.DefeatCountData[boss - 1].HasAppeared = boss != 5;
                     game.Save.DefeatCountData[boss - 1].SaveHasAppeared();
                 }
-                game.Restart();
-                game.WaitFor(() => game.Scene == "MainScene");
-                game.Wait(1f);
+                game.RestartInCafe();
 
                 TapDownToBoss(game);
                 game.WaitFor(() => game.Logged("story: CustomerB_") == 1, 15);

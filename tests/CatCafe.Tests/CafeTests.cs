@@ -36,10 +36,6 @@ namespace CatCafe.Tests {
             return Floor.GetCurrentCustomers().Select(c => ((Customer)c).ID).OrderBy(id => id).ToList();
         }
 
-        static string SystemText(int id) {
-            return Preset<SystemPreset>.Find(id).text;
-        }
-
         /// <summary>Runs until the customer timer brings someone: its next one is then at least 3 s away.</summary>
         static void WaitForArrival(Game game) {
             int before = Count;
@@ -50,18 +46,9 @@ namespace CatCafe.Tests {
             for (int i = 0; i < times; i++) game.Tap(path);
         }
 
-        /// <summary>Marks the save as left the given minutes ago, through the save system.</summary>
         /// <summary>Quits, moves the saved time the café was left back by the minutes away, and opens the café again.</summary>
         static void ReopenAfter(Game game, double minutes) {
-            game.Restart(() => ES3.Save("OffLineDateTime", ES3.Load("OffLineDateTime", SaveFile, DateTime.Now).AddMinutes(-minutes).AddSeconds(-5)));
-            game.WaitFor(() => game.Scene == "MainScene");
-            game.Wait(0.1f);
-        }
-
-        static void Reopen(Game game) {
-            game.Restart();
-            game.WaitFor(() => game.Scene == "MainScene");
-            game.Wait(0.1f);
+            game.RestartInCafe(0.1f, () => ES3.Save("OffLineDateTime", ES3.Load("OffLineDateTime", SaveFile, DateTime.Now).AddMinutes(-minutes).AddSeconds(-5)));
         }
 
         // ---- jobs
@@ -83,7 +70,7 @@ namespace CatCafe.Tests {
                 Assert.False(target.transform.parent.parent.gameObject.activeSelf);
 
                 List<int> staying = IDs();
-                Reopen(game);
+                game.RestartInCafe(0.1f);
                 Assert.Equal(preset.money, game.Save.playerData.Money);
                 Assert.Equal(preset.exp, game.Save.playerData.LevelExp);
                 Assert.Equal(staying, IDs());
@@ -122,14 +109,14 @@ namespace CatCafe.Tests {
                 game.Save.playerData.SaveLevel();
                 game.Save.playerData.LevelExp = Preset<LevelPreset>.Find(4).exp - 1;
                 game.Save.playerData.SaveExp();
-                Reopen(game);
+                game.RestartInCafe(0.1f);
                 game.WaitFor(() => Count >= 1, 8f);
 
                 game.Tap(AnyCustomer);
                 Assert.Equal(5, game.Save.playerData.Level);
                 Assert.Equal(1, game.Logged("analytics: 等級上升_到達等級5"));
                 Assert.True(game.Active(Dialog3));
-                Assert.Equal(string.Format(SystemText(72), 5), game.Text(Dialog3 + "Window/TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(72), 5), game.Text(Dialog3 + "Window/TitleText"));
                 Assert.True(game.Active("UICanvas/LevelUpMsgUI"));
                 Assert.Equal("Lv.5", game.Text("UICanvas/LevelUpMsgUI/UIGroup/LevelText"));
                 Assert.Equal("Lv.5", game.Text("UserCanvas/TopUI/UIGroup/Level/LevelText"));
@@ -140,7 +127,7 @@ namespace CatCafe.Tests {
                 game.WaitFor(() => game.Scene == "AvgScene", 2f);
                 game.WaitFor(() => game.Scene == "MainScene", 5f);
                 Assert.Equal(1, game.Logged("story: LvEvent5"));
-                Reopen(game);
+                game.RestartInCafe(0.1f);
                 Assert.Equal(5, game.Save.playerData.Level);
             }
         }
@@ -178,7 +165,7 @@ namespace CatCafe.Tests {
                 Assert.False(game.Active(Dialog2));
 
                 game.WaitFor(() => game.Active(Dialog2), 3f);
-                Assert.Equal(SystemText(77), game.Text(Dialog2 + "Window/TitleText"));
+                Assert.Equal(Game.SystemText(77), game.Text(Dialog2 + "Window/TitleText"));
                 game.Tap(Dialog2 + "Window/Button1");
                 Assert.Equal(1, game.Save.itemData.CatMoney);
                 Assert.Equal(1, game.Logged("analytics: 柴犬廣告事件"));
@@ -188,7 +175,7 @@ namespace CatCafe.Tests {
 
                 game.Wait(1f);   // the ad is offered once a tap
                 Assert.False(game.Active(Dialog2));
-                Reopen(game);
+                game.RestartInCafe(0.1f);
                 Assert.Equal(1, game.Save.itemData.CatMoney);
             }
         }
@@ -202,7 +189,7 @@ namespace CatCafe.Tests {
                 Assert.True(game.Active(AdsBtn));
 
                 game.Tap(AdsBtn);
-                Assert.Equal(SystemText(74), game.Text(Dialog2 + "Window/TitleText"));
+                Assert.Equal(Game.SystemText(74), game.Text(Dialog2 + "Window/TitleText"));
                 int before = Count;
                 game.Tap(Dialog2 + "Window/Button1");
                 Assert.Equal(1, game.Logged("analytics: 貓廣告事件"));
@@ -240,7 +227,7 @@ namespace CatCafe.Tests {
                 game.Wait(3.5f);   // ends at 15 s, then fades out for 1 s
                 Assert.False(game.Active("BGCanvas/KanbanEffectUI"));
                 Assert.Equal(OfflineMax, Count);
-                Reopen(game);
+                game.RestartInCafe(0.1f);
                 Assert.Equal(0, game.Save.itemData.Kanban);
             }
         }

@@ -35,10 +35,13 @@ namespace CatCafe.Tests {
             Game game = new Game();
             game.WaitFor(() => game.Scene == "TutorialScene");
             game.Save.TutorialData.SetTutorialState(TutorialState.Done);
-            game.Restart();
-            game.WaitFor(() => game.Scene == "MainScene");
-            game.Wait(1f);
+            game.RestartInCafe();
             return game;
+        }
+
+        /// <summary>A system text of the game's own table.</summary>
+        public static string SystemText(int id) {
+            return Preset<SystemPreset>.Find(id).text;
         }
 
         void OnLog(string line) {
@@ -59,6 +62,13 @@ namespace CatCafe.Tests {
             Engine.Reset();
             if (whileStopped != null) whileStopped();
             Start();
+        }
+
+        /// <summary>Restarts and runs until the café is back, then the settle seconds more.</summary>
+        public void RestartInCafe(float settle = 1f, Action whileStopped = null) {
+            Restart(whileStopped);
+            WaitFor(() => Scene == "MainScene");
+            Wait(settle);
         }
 
         public void Wait(float seconds) {

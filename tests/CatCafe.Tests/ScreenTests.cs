@@ -27,17 +27,6 @@ namespace CatCafe.Tests {
         const string Dialog2 = "GameManager/SystemUI/Dialog2Button/Window/";
         const string Dialog3 = "GameManager/SystemUI/Dialog3Button/Window/";
 
-        static string SystemText(int id) {
-            return Preset<SystemPreset>.Find(id).text;
-        }
-
-        /// <summary>Quits and starts the same save again, back in the café.</summary>
-        static void Reopen(Game game) {
-            game.Restart();
-            game.WaitFor(() => game.Scene == "MainScene");
-            game.Wait(1f);
-        }
-
         static void GiveMoney(Game game, int money) {
             game.Save.AddMoney(money);
             game.Save.playerData.SaveMoney();
@@ -79,7 +68,7 @@ namespace CatCafe.Tests {
 
                 // Short of money: the System 5 message and nothing changes.
                 game.Tap(Clerk + "ChangeClerkBtn");
-                Assert.Equal(SystemText(5), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(Game.SystemText(5), game.Text(Dialog1 + "TitleText"));
                 game.Tap(Dialog1 + "Button1");
                 Assert.False(game.Save.clerksData[2].HasClerk);
                 Assert.Equal(1, game.Save.playerData.NowClerkID);
@@ -92,7 +81,7 @@ namespace CatCafe.Tests {
                 game.WaitFor(() => game.Logged("story: Clerk3_0_0") == 1);
                 game.WaitFor(() => game.Scene == "MainScene");
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(0, game.Save.playerData.Money);
                 Assert.True(game.Save.clerksData[2].HasClerk);
                 Assert.Equal(3, game.Save.playerData.NowClerkID);
@@ -104,12 +93,12 @@ namespace CatCafe.Tests {
                 game.Tap(Clerk + "LeftBtn");
                 game.Tap(Clerk + "LeftBtn");
                 Assert.Equal("Mio", game.Text(Clerk + "CharacterNameText"));
-                Assert.Equal(SystemText(15), game.Text(Clerk + "ChangeClerkBtn/Text"));
+                Assert.Equal(Game.SystemText(15), game.Text(Clerk + "ChangeClerkBtn/Text"));
                 game.Tap(Clerk + "ChangeClerkBtn");
                 Assert.True(game.Active("UICanvas/CharacterUI"));
                 Assert.False(game.Active("UICanvas/ClerkUI"));
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(1, game.Save.playerData.NowClerkID);
             }
         }
@@ -128,19 +117,19 @@ namespace CatCafe.Tests {
                 Assert.Equal("$500", game.Text(Decorate + "BuyBtn/Text"));
 
                 game.Tap(Decorate + "BuyBtn");
-                Assert.Equal(string.Format(SystemText(28), 500), game.Text(Dialog2 + "TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(28), 500), game.Text(Dialog2 + "TitleText"));
                 game.Tap(Dialog2 + "Button1");
                 Assert.Equal(0, game.Save.playerData.Money);
                 Assert.True(game.Save.DecorationData[1].IsHas);
 
                 // Asked to use it now: yes.
-                Assert.Equal(SystemText(7), game.Text(Dialog2 + "TitleText"));
+                Assert.Equal(Game.SystemText(7), game.Text(Dialog2 + "TitleText"));
                 game.Tap(Dialog2 + "Button1");
                 game.Wait(1.5f);
                 Assert.Equal(2, game.Save.playerData.NowDecorationID);
                 Assert.False(game.Active(Decorate + "BuyBtn"));          // the one in use
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(2, game.Save.playerData.NowDecorationID);
                 Assert.True(game.Save.DecorationData[1].IsHas);
                 Assert.Equal(0, game.Save.playerData.Money);
@@ -156,7 +145,7 @@ namespace CatCafe.Tests {
                 Assert.True(game.Active(Decorate + "PreviewBG/Preview/LockMask"));
                 Assert.False(game.Active(Decorate + "BuyBtn"));
                 game.Tap(Decorate + "PreviewBG/Preview/LockMask");
-                Assert.Equal(string.Format(SystemText(73), 3, 1), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(73), 3, 1), game.Text(Dialog1 + "TitleText"));
                 game.Tap(Dialog1 + "Button1");
 
                 // At level 5 it is open, but the money is short: the System 5 message and no change.
@@ -167,7 +156,7 @@ namespace CatCafe.Tests {
                 Assert.Equal("Sunny Terrace", game.Text(Decorate + "NameBG/NameText"));
                 Assert.False(game.Active(Decorate + "PreviewBG/Preview/LockMask"));
                 game.Tap(Decorate + "BuyBtn");
-                Assert.Equal(SystemText(5), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(Game.SystemText(5), game.Text(Dialog1 + "TitleText"));
                 Assert.False(game.Active("GameManager/SystemUI/Dialog2Button"));
                 game.Tap(Dialog1 + "Button1");
                 Assert.False(game.Save.DecorationData[1].IsHas);
@@ -179,7 +168,7 @@ namespace CatCafe.Tests {
                 Assert.True(game.Active(Decorate + "PreviewBG/Preview/LockMask"));
                 Assert.False(game.Active(Decorate + "BuyBtn"));
                 game.Tap(Decorate + "PreviewBG/Preview/LockMask");
-                Assert.Equal(string.Format(SystemText(73), 5, 5), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(73), 5, 5), game.Text(Dialog1 + "TitleText"));
             }
         }
 
@@ -199,7 +188,7 @@ namespace CatCafe.Tests {
                 game.Tap(Gallery + "BossPage/ScrollRect/Content/1/Blacklist");
                 Assert.True(game.Save.DefeatCountData[0].IsBlacklist);
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.True(game.Save.DefeatCountData[0].IsBlacklist);
 
                 game.Tap(Bottom + "Gallery");
@@ -208,7 +197,7 @@ namespace CatCafe.Tests {
                 Assert.False(game.Active(Gallery + "BossPage"));
                 // A story above the café's level stays locked.
                 game.Tap(Gallery + "StoryPage/ScrollRect/Content/2");
-                Assert.Equal(string.Format(SystemText(73), 2, 1), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(73), 2, 1), game.Text(Dialog1 + "TitleText"));
                 game.Tap(Dialog1 + "Button1");
                 Assert.Equal(0, game.Logged("story: LvEvent2"));
 
@@ -224,13 +213,13 @@ namespace CatCafe.Tests {
                 GiveMoney(game, 100);
                 game.Tap(Bottom + "Personal");
                 game.Tap(Personal + "Hp/TrainBtn");
-                Assert.Equal(string.Format(SystemText(28), 100), game.Text(Dialog2 + "TitleText"));
+                Assert.Equal(string.Format(Game.SystemText(28), 100), game.Text(Dialog2 + "TitleText"));
                 game.Tap(Dialog2 + "Button1");
                 Assert.Equal(0, game.Save.playerData.Money);
                 Assert.Equal(1, game.Save.playerData.IsTraining);
                 Assert.True(game.Active(Personal + "Training"));
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(1, game.Save.playerData.IsTraining);     // runs on while the game is closed
 
                 // Finished at once for cat money.
@@ -252,7 +241,7 @@ namespace CatCafe.Tests {
                 Assert.Equal(2, game.Save.playerData.EloquenceLevel);
                 Assert.Equal(0, game.Save.playerData.IsTraining);
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(2, game.Save.playerData.HPLevel);
                 Assert.Equal(2, game.Save.playerData.EloquenceLevel);
                 Assert.Equal(0, game.Save.playerData.IsTraining);
@@ -264,7 +253,7 @@ namespace CatCafe.Tests {
             using (Game game = Game.InCafe()) {
                 game.Tap(Bottom + "Personal");
                 game.Tap(Personal + "Hp/TrainBtn");
-                Assert.Equal(SystemText(5), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(Game.SystemText(5), game.Text(Dialog1 + "TitleText"));
                 game.Tap(Dialog1 + "Button1");
                 Assert.Equal(0, game.Save.playerData.IsTraining);
 
@@ -273,7 +262,7 @@ namespace CatCafe.Tests {
                 game.Tap(Dialog2 + "Button1");
                 game.Tap(Personal + "Training/SpeedUpBtn");
                 game.Tap(Dialog2 + "Button1");
-                Assert.Equal(SystemText(63), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(Game.SystemText(63), game.Text(Dialog1 + "TitleText"));
                 Assert.Equal(1, game.Save.playerData.IsTraining);
                 Assert.Equal(1, game.Save.playerData.HPLevel);
             }
@@ -289,7 +278,7 @@ namespace CatCafe.Tests {
                 Assert.True(game.Save.playerData.IsHasAds);
                 Assert.Equal(0, game.Save.itemData.CatMoney);
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.True(game.Save.playerData.IsHasAds);
                 Assert.Equal(0, game.Save.itemData.CatMoney);
             }
@@ -311,12 +300,12 @@ namespace CatCafe.Tests {
                 };
                 string before = goods();
                 game.Wait(1.5f);
-                string got = SystemText(67);
+                string got = Game.SystemText(67);
                 Assert.StartsWith(got.Substring(0, got.IndexOf("{0}")), game.Text(Dialog3 + "TitleText"));
                 game.Tap(Dialog3 + "Button1");
                 Assert.NotEqual(before, goods());
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(5, game.Save.LotteryData.Count);
             }
         }
@@ -351,7 +340,7 @@ namespace CatCafe.Tests {
                 game.Tap(Achievements + "12/ReceiveBtn");
                 Assert.Equal(1, game.Save.itemData.Cake);
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.True(game.Save.AchievementData[11].IsReceived);
                 Assert.Equal(1, game.Save.itemData.Cake);
             }
@@ -367,7 +356,7 @@ namespace CatCafe.Tests {
                 Assert.True(game.Save.SoundMute);
 
                 int music = game.Logged("BGM: Audio/");
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(music, game.Logged("BGM: Audio/"));        // the café's music stays silent
                 Assert.True(game.Save.BgmMute);
                 Assert.True(game.Save.SoundMute);
@@ -384,24 +373,24 @@ namespace CatCafe.Tests {
                 // No backup yet.
                 game.Tap(Option + "Setup/Load");
                 game.Tap(Dialog2 + "Button1");
-                Assert.Equal(SystemText(89), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(Game.SystemText(89), game.Text(Dialog1 + "TitleText"));
                 game.Tap(Dialog1 + "Button1");
 
                 GiveMoney(game, 100);
                 game.Tap(Option + "Setup/Save");
-                Assert.Equal(SystemText(86), game.Text(Dialog2 + "TitleText"));
+                Assert.Equal(Game.SystemText(86), game.Text(Dialog2 + "TitleText"));
                 game.Tap(Dialog2 + "Button1");
                 Assert.True(File.Exists(Path.Combine(game.SaveFolder, "PlayerSave.es3" + ES3.backupFileSuffix)));
 
                 GiveMoney(game, 400);
                 game.Tap(Option + "Setup/Load");
-                Assert.Equal(SystemText(87), game.Text(Dialog2 + "TitleText"));
+                Assert.Equal(Game.SystemText(87), game.Text(Dialog2 + "TitleText"));
                 game.Tap(Dialog2 + "Button1");
-                Assert.Equal(SystemText(88), game.Text(Dialog1 + "TitleText"));
+                Assert.Equal(Game.SystemText(88), game.Text(Dialog1 + "TitleText"));
                 game.Tap(Dialog1 + "Button1");
                 Assert.Equal(1, game.Logged("quit"));
 
-                Reopen(game);
+                game.RestartInCafe();
                 Assert.Equal(100, game.Save.playerData.Money);
             }
         }
@@ -413,7 +402,7 @@ namespace CatCafe.Tests {
                 game.Tap(Option + "RightBtn");
                 Assert.Equal("2 / 3", game.Text(Option + "PageCount"));
                 game.Tap(Option + "Cooperation/HomePage");
-                Assert.Equal(SystemText(76), game.Text(Dialog2 + "TitleText"));
+                Assert.Equal(Game.SystemText(76), game.Text(Dialog2 + "TitleText"));
                 game.Tap(Dialog2 + "Button1");
                 Assert.Equal(1, game.Logged("open url: https://example.com/pawprint-bakery"));
                 game.Tap(Dialog3 + "Button1");

@@ -239,19 +239,16 @@ namespace CatCafe.Tests {
 
                 // With the café's backup: the backup is put back, the game says the save failed and only quits.
                 game.Save.TutorialData.SetTutorialState(TutorialState.Done);
-                game.Restart();
-                game.WaitFor(() => game.Scene == "MainScene");
-                game.Wait(1f);
+                game.RestartInCafe();
                 Assert.True(File.Exists(Path.Combine(game.SaveFolder, "CatCafePlusData0.es3.bac")));
                 RestartOnUnreadableSave(game);
                 game.WaitFor(() => game.Active("GameManager/SystemUI/Dialog1Button"), 10);
-                Assert.Equal(Preset<SystemPreset>.Find(90).text, game.Text("GameManager/SystemUI/Dialog1Button/Window/TitleText"));
+                Assert.Equal(Game.SystemText(90), game.Text("GameManager/SystemUI/Dialog1Button/Window/TitleText"));
                 game.Tap("GameManager/SystemUI/Dialog1Button/Window/Button1");
                 Assert.Equal(1, game.Logged("quit"));
                 Assert.Equal("ChannelScene", game.Scene);
 
-                game.Restart();
-                game.WaitFor(() => game.Scene == "MainScene");
+                game.RestartInCafe(0f);
                 Assert.Equal(TutorialState.Done, State(game));
                 Assert.Equal(2, game.Logged("story: StartStory"));
             }
