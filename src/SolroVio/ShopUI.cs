@@ -1,8 +1,8 @@
 /*
  * The shop screen. The in-app products and the cat-money packs are buttons that carry an IAPModel
- * with their product id; the model keeps each button's price (through IAPManager), owned mark and
- * interactable state current whenever the screen is enabled, and its Buy methods start the
- * purchase. The product names and texts come from ShopPreset 1 to 4. Below them the items show
+ * with their product id (set in the scene, with the button's click on the model's Buy method); the
+ * model keeps each button's price (through IAPManager), owned mark and interactable state current
+ * whenever the screen is enabled. The product names and texts come from ShopPreset 1 to 4. Below them the items show
  * their counts from ItemData, and a signboard (Kanban) can be used from here: it is spent and
  * starts the customer rush through observerEvent.KanbanEffectStart, which TimeSystem and
  * BGCanvasSystem run.
@@ -37,10 +37,10 @@ namespace SolroVio
             Transform group = rootUI.transform.Find("UIGroup");
 
             // 內購商品
-            SetProduct(group.Find("Products/CatCafeSet"), 1, model => model.BuyCatCafeSet1());
-            SetProduct(group.Find("Products/RemoveAds"), 2, model => model.BuyRemoveAds());
-            SetProduct(group.Find("Products/NoBoss"), 3, model => model.BuyNoBoss());
-            SetProduct(group.Find("Products/AddTap"), 4, model => model.BuyAddTap());
+            SetProduct(group.Find("Products/CatCafeSet"), 1);
+            SetProduct(group.Find("Products/RemoveAds"), 2);
+            SetProduct(group.Find("Products/NoBoss"), 3);
+            SetProduct(group.Find("Products/AddTap"), 4);
 
             // 貓幣
             SetCatMoneyPack(group.Find("CatMoney/Pack50"), 50);
@@ -82,47 +82,16 @@ namespace SolroVio
             UpdateItems();
         }
 
-        private void SetProduct(Transform product, int shopPresetID, Action<IAPModel> buy)
+        private void SetProduct(Transform product, int shopPresetID)
         {
             ShopPreset preset = Preset<ShopPreset>.Find(shopPresetID);
             product.Find("Name").GetComponent<Text>().text = preset.name;
             product.Find("Introduction").GetComponent<Text>().text = preset.introduction;
-
-            IAPModel model = SetModel(product);
-            product.GetComponent<Button>().onClick.AddListener(() =>
-            {
-                Singleton<AudioController>.Instance.PlayOneShot("SE12");
-                buy(model);
-            });
         }
 
         private void SetCatMoneyPack(Transform pack, int count)
         {
             pack.Find("Name").GetComponent<Text>().text = string.Format(Preset<SystemPreset>.Find(56).text, count.ToString());
-
-            IAPModel model = SetModel(pack);
-            pack.GetComponent<Button>().onClick.AddListener(() =>
-            {
-                Singleton<AudioController>.Instance.PlayOneShot("SE12");
-                model.BuyCatMoney(count);
-            });
-        }
-
-        /// <summary>
-        /// Points the button's IAPModel at its price text and owned mark when they are not set yet.
-        /// </summary>
-        private IAPModel SetModel(Transform button)
-        {
-            IAPModel model = button.GetComponent<IAPModel>();
-            if (model.priceText == null)
-            {
-                model.priceText = button.Find("Price").GetComponent<Text>();
-            }
-            if (model.isSlae == null)
-            {
-                model.isSlae = button.Find("Sold").gameObject;
-            }
-            return model;
         }
 
         private Text SetItem(Transform item, int itemPresetID, RewardType type)
