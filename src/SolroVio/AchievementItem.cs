@@ -56,7 +56,7 @@ namespace SolroVio
             nameText.text = preset.name;
             noteText.text = preset.note;
             rewardImage.sprite = MonoInstance<MainManager>.GetInstance().Factory.GetRewardSprite(reward, rewardImage);
-            rewardText.text = GetRewardText();
+            rewardText.text = MonoInstance<MainManager>.GetInstance().Factory.GetRewardName(reward);
 
             receiveButton.onClick.AddListener(Receive);
 
@@ -85,8 +85,6 @@ namespace SolroVio
 
         private void Receive()
         {
-            if (IsReceived || !CheckComplete()) { return; }
-
             // Marked and saved before the reward is given, so it can be claimed only once. No
             // dialog of its own: an exp reward may open the level-up dialog, which must not be
             // replaced.
@@ -100,25 +98,6 @@ namespace SolroVio
             AchievementUI achievementUI = Core.GetUI<AchievementUI>();
             achievementUI.CheckAchievementItemAllReceived();
             achievementUI.Sort();
-        }
-
-        /// <summary>
-        /// The reward's name, with the count for the rewards that MainManager.GetReward counts.
-        /// </summary>
-        private string GetRewardText()
-        {
-            string rewardName = MonoInstance<MainManager>.GetInstance().Factory.GetRewardName(reward);
-            switch (reward)
-            {
-                case RewardType.Kanban:
-                case RewardType.Exp:
-                case RewardType.CoffeeBean:
-                case RewardType.Cake:
-                case RewardType.CatCoin:
-                    return Preset.rewardArg > 1 ? rewardName + " x " + Preset.rewardArg.ToString() : rewardName;
-                default:
-                    return rewardName;
-            }
         }
     }
 }

@@ -11,7 +11,6 @@ namespace SolroVio {
         private readonly List<Action> actions = new List<Action>();
 
         public void Register(Action action) {
-            if (action == null) return;
             actions.Add(action);
         }
 

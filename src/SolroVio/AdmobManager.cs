@@ -41,9 +41,7 @@ namespace SolroVio {
             var saveSystem = MonoInstance<GameManager>.GetInstance().SaveSystem;
 
             if (saveSystem.playerData.IsHasAds) {
-                isAdmobing = true;
                 Debug.Log("Ad: " + rewardType + " watched");
-                isAdmobing = false;
             }
 
             GiveReward(rewardType);
@@ -53,9 +51,7 @@ namespace SolroVio {
             switch (rewardType) {
                 case RewardType.ClickCusAdd:
                     CatCafeAnalytics.Admob2Event();
-                    if (MonoInstance<MainManager>.isValid()) {
-                        MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddStart.Notify();
-                    }
+                    MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddStart.Notify();
                     break;
 
                 case RewardType.CatMoney:
@@ -65,9 +61,7 @@ namespace SolroVio {
 
                 case RewardType.Training:
                     CatCafeAnalytics.Admob3Event();
-                    if (MonoInstance<MainManager>.isValid()) {
-                        MonoInstance<MainManager>.GetInstance().observerEvent.AdsTraining.Notify();
-                    }
+                    MonoInstance<MainManager>.GetInstance().observerEvent.AdsTraining.Notify();
                     break;
             }
         }

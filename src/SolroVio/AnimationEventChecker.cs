@@ -21,10 +21,9 @@ namespace SolroVio
     /// boss-appear screen (BossAppearUI/UIGroup). TimeSystem draws a boss, MainManager.StartBossPK
     /// shows that screen, and BossAppearUI.Update plays "OverFade" when its countdown runs out.
     /// Once OverFade has played and the Animator has left it, this notifies BossTalkBefore once,
-    /// which starts the boss's talk in CustomerPKSystem. The tutorial starts its talk itself, so
-    /// without a MainManager this does nothing.
+    /// which starts the boss's talk in CustomerPKSystem. The tutorial starts its talk itself.
     /// </summary>
-    public class AnimationEventChecker : MonoBehaviour, IUpdatable
+    public class AnimationEventChecker : MonoBehaviour
     {
         private const string OVER_FADE = "OverFade";
 
@@ -47,7 +46,7 @@ namespace SolroVio
             overFadePlaying = false;
         }
 
-        public void Update()
+        private void Update()
         {
             if (animator.GetCurrentAnimatorStateInfo(0).IsName(OVER_FADE))
             {
@@ -58,10 +57,7 @@ namespace SolroVio
             if (!overFadePlaying) return;
             overFadePlaying = false;
 
-            if (MonoInstance<MainManager>.isValid())
-            {
-                MonoInstance<MainManager>.GetInstance().observerEvent.BossTalkBefore.Notify();
-            }
+            MonoInstance<MainManager>.GetInstance().observerEvent.BossTalkBefore.Notify();
         }
     }
 }

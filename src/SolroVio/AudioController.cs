@@ -80,7 +80,6 @@ namespace SolroVio {
         /// </summary>
         public void MuteBGM(bool mute) {
             var saveSystem = GetSaveSystem();
-            if (saveSystem == null) return;
 
             bool wasMuted = saveSystem.BgmMute;
             saveSystem.BgmMute = mute;
@@ -98,7 +97,6 @@ namespace SolroVio {
         /// </summary>
         public void MuteSound(bool mute) {
             var saveSystem = GetSaveSystem();
-            if (saveSystem == null) return;
 
             saveSystem.SoundMute = mute;
             saveSystem.SaveSoundMute();

@@ -31,23 +31,15 @@ namespace SolroVio
             clickCount = openClickCount;
         }
 
-        /// <summary>
-        /// The carton stands still.
-        /// </summary>
-        public override void Update()
-        {
-        }
-
         public override void OnClick()
         {
             // The raycast reports every frame the button is held, so only the press counts as a
             // tap.
             if( !Input.GetMouseButtonDown( 0 ) ) { return; }
-            if( clickCount <= 0 ) { return; }
 
             clickCount--;
 
-            if( animator ) { animator.SetTrigger( ConstData.ANIM_TRIGGER_SHAKE ); }
+            animator.SetTrigger( ConstData.ANIM_TRIGGER_SHAKE );
             MonoInstance<MainManager>.GetInstance().observerEvent.ClickCarton.Notify();
 
             if( clickCount > 0 ) { return; }

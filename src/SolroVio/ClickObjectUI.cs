@@ -163,9 +163,7 @@ namespace SolroVio
             // The key passed to GetCustomer is the instance ID of the hit object's grandparent, so
             // the tagged graphic must sit two levels below that object.
             int instanceID = objects[0].gameObject.transform.parent.parent.gameObject.GetInstanceID();
-            OnClickObject target = sysCustomer.GetCustomer(instanceID);
-            if (target == null) return;
-            target.OnClick();
+            sysCustomer.GetCustomer(instanceID).OnClick();
         }
 
         public void SetActiveCanvasRoot(bool active)

@@ -89,11 +89,7 @@ namespace SolroVio
             Raycast.raycastTarget = false;
 
             // 報酬、ゲームマネージャーに渡す
-            MonoInstance<GameManager>.GetInstance().SaveSystem.AddMoney( money );
-            MonoInstance<GameManager>.GetInstance().SaveSystem.AddExp( exp );
-            // The café saves the pay at once, as its other rewards do (MainManager.GetReward).
-            MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.SaveMoney();
-            MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.SaveExp();
+            MonoInstance<GameManager>.GetInstance().SaveSystem.AddReward(new Reward(money, exp));
 
             // ID 1 maps to index 0.
             int stageIndex = ID - 1; // ステージのインデックス

@@ -99,11 +99,6 @@ namespace SolroVio
             UpdatePage();
         }
 
-        public override void Update()
-        {
-            if (!IsVisible()) return;
-        }
-
         public void SetGalleryLabel(GalleryLabel label)
         {
             currentLabel = label;
@@ -150,7 +145,6 @@ namespace SolroVio
                 int ID = i + 1;
                 Transform element = UnityEngine.Object.Instantiate(template.gameObject, template.parent).transform;
                 element.gameObject.name = ID.ToString();
-                element.localScale = Vector3.one;
                 element.gameObject.SetActive(true);
                 elements.Add(element);
             }
@@ -166,7 +160,6 @@ namespace SolroVio
             for (int i = 0; i < storyElements.Count; i++)
             {
                 StoryPreset preset = presets[i];
-                storyElements[i].gameObject.name = preset.ID.ToString();
                 storyElements[i].Find("Title").GetComponent<Text>().text = preset.title;
                 storyElements[i].Find("LevelText").GetComponent<Text>().text = string.Format(ConstData.LEVEL_TEXT, preset.level.ToString());
                 storyElements[i].GetComponent<Button>().onClick.AddListener(() =>
@@ -207,7 +200,6 @@ namespace SolroVio
             for (int i = 0; i < cgElements.Count; i++)
             {
                 AppreciationPreset preset = presets[i];
-                cgElements[i].gameObject.name = preset.ID.ToString();
                 cgElements[i].Find("Condition").GetComponent<Text>().text = preset.condition;
                 cgElements[i].GetComponent<Button>().onClick.AddListener(() =>
                 {
@@ -323,10 +315,6 @@ namespace SolroVio
         private Sprite GetBossSprite(BossCustomersPreset preset)
         {
             Texture2D texture = Resources.Load<Texture2D>(ConstData.BOSS_CG_PATH + preset.imagePath);
-            if (!texture)
-            {
-                return null;
-            }
             return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
         #endregion

@@ -17,12 +17,6 @@ namespace SolroVio
         private Transform group;
         private Text levelText;
 
-        /// <summary>
-        /// Counts the banners shown, so only the latest one's timer hides it when several level-ups
-        /// come at once.
-        /// </summary>
-        private int showCount;
-
         private Action onPlayerLevelUp;
 
         public LevelUpMsgUI() { }
@@ -51,19 +45,11 @@ namespace SolroVio
 
             Show(true, false);
 
-            showCount++;
-            int thisShow = showCount;
             // Grows from half size, then holds at full size before hiding.
             group.localScale = Vector3.one * 0.5f;
             group.DOScale(Vector3.one, POP_SEC).OnComplete(() =>
             {
-                group.DOScale(Vector3.one, STAY_SEC).OnComplete(() =>
-                {
-                    if (thisShow == showCount)
-                    {
-                        Hide(false);
-                    }
-                });
+                group.DOScale(Vector3.one, STAY_SEC).OnComplete(() => Hide(false));
             });
         }
     }

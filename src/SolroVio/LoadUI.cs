@@ -53,10 +53,7 @@ namespace SolroVio {
         public void LoadScene(string sceneName) {
             // Only here and not at startup: SaveAllData stamps the offline time, which the first
             // café scene still has to read.
-            var gameManager = MonoInstance<GameManager>.GetInstance();
-            if (gameManager != null && gameManager.SaveSystem != null) {
-                gameManager.SaveSystem.SaveAllData();
-            }
+            MonoInstance<GameManager>.GetInstance().SaveSystem.SaveAllData();
             StartCoroutine(LoadSceneRoutine(sceneName, false, null));
         }
 
@@ -91,7 +88,7 @@ namespace SolroVio {
             loadingCount++;
             UpdateCover();
 
-            if (action != null) action();
+            action();
             yield return new WaitForSeconds(seconds);
 
             loadingCount--;

@@ -29,14 +29,8 @@ namespace SolroVio {
             instance = setInstance;
         }
 
-        /// <summary>
-        /// Clears the registration only if it is this component, so an old copy destroyed after a
-        /// new one registered does not remove the new one.
-        /// </summary>
         public void RemoveInstance() {
-            if (ReferenceEquals(instance, this)) {
-                instance = null;
-            }
+            instance = null;
         }
     }
 }

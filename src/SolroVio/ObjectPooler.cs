@@ -12,18 +12,10 @@ namespace SolroVio {
         private readonly Dictionary<GameObject, List<GameObject>> pools = new Dictionary<GameObject, List<GameObject>>();
 
         /// <summary>
-        /// Adds a pool for the prefab, made ahead with preloadCount inactive instances. Registering
-        /// again keeps the instances already pooled; a missing (null) prefab is ignored.
+        /// Adds a pool for the prefab. Registering again keeps the instances already pooled.
         /// </summary>
         public void Register(GameObject prefab, int preloadCount) {
-            if (prefab == null) return;
-
-            List<GameObject> pool = GetPool(prefab);
-            for (int i = 0; i < preloadCount; i++) {
-                GameObject obj = Object.Instantiate(prefab);
-                obj.SetActive(false);
-                pool.Add(obj);
-            }
+            GetPool(prefab);
         }
 
         /// <summary>
@@ -31,8 +23,6 @@ namespace SolroVio {
         /// none is free. The caller sets its parent and position.
         /// </summary>
         public GameObject GetObjectFromPool(GameObject prefab) {
-            if (prefab == null) return null;
-
             List<GameObject> pool = GetPool(prefab);
             pool.RemoveAll(x => x == null);
 

@@ -129,7 +129,7 @@ namespace SolroVio
 
             apologizeLevelText.text = string.Format(ConstData.LEVEL_TEXT, playerData.ApologizeLevel.ToString());
             ApologizePreset apologizePreset = Preset<ApologizePreset>.Find(playerData.ApologizeLevel);
-            apologizeTitleText.text = apologizePreset != null ? apologizePreset.title : string.Empty;
+            apologizeTitleText.text = apologizePreset.title;
 
             bool training = playerData.IsTraining != TRAINING_NONE;
             UpdateTrainButton(TRAINING_HP, hpTrainButton, hpPriceText, hpTimeText, training);
@@ -191,10 +191,9 @@ namespace SolroVio
             Singleton<AudioController>.Instance.PlayOneShot("SE12");
 
             SaveSystem saveSystem = MonoInstance<GameManager>.GetInstance().SaveSystem;
-            if (saveSystem.playerData.IsTraining != TRAINING_NONE) return;
 
             int money, time;
-            if (!GetNextTraining(type, out money, out time)) return;
+            GetNextTraining(type, out money, out time);
 
             if (saveSystem.playerData.Money < money)
             {
@@ -229,7 +228,6 @@ namespace SolroVio
             Singleton<AudioController>.Instance.PlayOneShot("SE12");
 
             SaveSystem saveSystem = MonoInstance<GameManager>.GetInstance().SaveSystem;
-            if (saveSystem.playerData.IsTraining == TRAINING_NONE) return;
 
             int cost = GetSpeedUpCost(GetRemainTime());
             string catMoneyText = string.Format(Preset<SystemPreset>.Find(56).text, cost.ToString());
@@ -287,18 +285,16 @@ namespace SolroVio
 
         /// <summary>
         /// Cat money to finish now: the seconds left at TRAINING_SPEEDUP_MONEY_PERCENTAGE percent,
-        /// rounded up and at least 1.
+        /// rounded up.
         /// </summary>
         private int GetSpeedUpCost(TimeSpan remain)
         {
             float seconds = (float)Math.Max(0.0, remain.TotalSeconds);
-            int cost = Mathf.CeilToInt(seconds * ConstData.TRAINING_SPEEDUP_MONEY_PERCENTAGE / 100f);
-            return Math.Max(1, cost);
+            return Mathf.CeilToInt(seconds * ConstData.TRAINING_SPEEDUP_MONEY_PERCENTAGE / 100f);
         }
 
         private string FormatTime(TimeSpan time)
         {
-            if (time.Ticks < 0) time = TimeSpan.Zero;
             return string.Format("{0} : {1} : {2}", ((int)time.TotalHours).ToString("00"), time.Minutes.ToString("00"), time.Seconds.ToString("00"));
         }
     }

@@ -32,7 +32,6 @@ namespace SolroVio
             // AnimationUI raises ClickShibaInu on every frame the dog animation shows its end, so
             // the handler is registered for one run only.
             var mainManager = MonoInstance<MainManager>.GetInstance();
-            mainManager.observerEvent.ClickShibaInu.Remove( onDogAnimationEnd );
             mainManager.observerEvent.ClickShibaInu.Register( onDogAnimationEnd );
             mainManager.SetAnimationUIType( AnimationTypeUI.Dog );
         }

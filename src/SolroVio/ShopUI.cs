@@ -7,7 +7,6 @@
  * starts the customer rush through observerEvent.KanbanEffectStart, which TimeSystem and
  * BGCanvasSystem run.
  */
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,15 +18,6 @@ namespace SolroVio
         private Text coffeeBeanCount;
         private Text cakeCount;
         private Button useKanbanButton;
-
-        /// <summary>
-        /// True from a signboard's use until its rush ends, so a second one is not wasted on a
-        /// running rush.
-        /// </summary>
-        private bool kanbanEffect;
-
-        private Action onKanbanEffectStart;
-        private Action onKanbanEffectEnd;
 
         public ShopUI() { }
 
@@ -56,20 +46,9 @@ namespace SolroVio
             useKanbanButton = group.Find("Items/Kanban/UseBtn").GetComponent<Button>();
             useKanbanButton.onClick.AddListener(UseKanban);
 
-            onKanbanEffectStart = () => { kanbanEffect = true; UpdateItems(); };
-            onKanbanEffectEnd = () => { kanbanEffect = false; UpdateItems(); };
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Register(onKanbanEffectStart);
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Register(onKanbanEffectEnd);
-
             SetBGCloseButton();
 
             Hide(false);
-        }
-
-        public override void Release()
-        {
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Remove(onKanbanEffectStart);
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Remove(onKanbanEffectEnd);
         }
 
         /// <summary>
@@ -110,15 +89,13 @@ namespace SolroVio
             kanbanCount.text = itemData.Kanban.ToString();
             coffeeBeanCount.text = itemData.CoffeeBeans.ToString();
             cakeCount.text = itemData.Cake.ToString();
-            useKanbanButton.interactable = itemData.Kanban > 0 && !kanbanEffect;
+            useKanbanButton.interactable = itemData.Kanban > 0;
         }
 
         private void UseKanban()
         {
             Singleton<AudioController>.Instance.PlayOneShot("SE12");
-            if (kanbanEffect) return;
             SaveSystem saveSystem = MonoInstance<GameManager>.GetInstance().SaveSystem;
-            if (saveSystem.itemData.Kanban <= 0) return;
 
             saveSystem.AddKanban(-1);
             UpdateItems();

@@ -13,13 +13,6 @@ namespace SolroVio {
         [SerializeField] private SystemUIDialog2Button dialog2Button;
         [SerializeField] private SystemUIDialog3Button dialog3Button;
 
-        private void Awake() {
-            // The dialogs start closed.
-            dialog1Button.Close();
-            dialog2Button.Close();
-            dialog3Button.Close();
-        }
-
         public void OpenDialog1Button(string text, UnityAction callbackOnClickButton1) {
             dialog1Button.Open(text, callbackOnClickButton1);
         }

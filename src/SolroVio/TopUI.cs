@@ -125,32 +125,21 @@ namespace SolroVio
             mainManager.OpenUI(state);
         }
 
-        public void UpdateMoney()
+        private void UpdateMoney()
         {
             moneyText.text = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.Money.ToString();
         }
 
-        public void UpdateCatMoney()
+        private void UpdateCatMoney()
         {
             catMoneyText.text = MonoInstance<GameManager>.GetInstance().SaveSystem.itemData.CatMoney.ToString();
         }
 
-        public void UpdateLevel()
+        private void UpdateLevel()
         {
             PlayerData playerData = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData;
             levelText.text = string.Format(ConstData.LEVEL_TEXT, playerData.Level.ToString());
-
-            // The bar shows the experience gathered toward the next level; without a row for the
-            // level (past the table) it stays full.
-            LevelPreset preset = Preset<LevelPreset>.Find(playerData.Level);
-            if (preset == null || preset.exp <= 0)
-            {
-                expBar.fillAmount = 1f;
-            }
-            else
-            {
-                expBar.fillAmount = Math.Min(1f, (float)playerData.LevelExp / preset.exp);
-            }
+            expBar.fillAmount = (float)playerData.LevelExp / Preset<LevelPreset>.Find(playerData.Level).exp;
         }
 
         #region 抽獎
@@ -161,8 +150,6 @@ namespace SolroVio
             {
                 tickets.GetChild(i).gameObject.SetActive(i < count);
             }
-            // The countdown only runs while the tickets are not full.
-            lotteryTimeText.gameObject.SetActive(count < 6);
         }
 
         /// <summary>
@@ -171,15 +158,12 @@ namespace SolroVio
         /// </summary>
         public void SetTicketEnabled(int index, bool enabled)
         {
-            if (index < 0 || index >= tickets.childCount) return;
             tickets.GetChild(index).gameObject.SetActive(enabled);
-            lotteryTimeText.gameObject.SetActive(MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Count < 6);
         }
 
         public void UpdateLotteryText(string text)
         {
             lotteryTimeText.text = text;
-            lotteryTimeText.gameObject.SetActive(MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Count < 6);
         }
         #endregion
 

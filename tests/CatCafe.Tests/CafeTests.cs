@@ -366,18 +366,21 @@ namespace CatCafe.Tests {
         }
 
         [Fact]
-        public void SignboardRush_ASecondKanbanCannotBeSpentWhileOneRuns() {
+        public void SignboardRush_ASecondKanbanDuringARushIsSpentAndRestartsThe15Seconds() {
             using (Game game = Game.InCafe()) {
                 game.Save.AddKanban(2);
                 game.Tap("UICanvas/BottomUI/BG/Shop");
                 game.Tap(UseKanban);
+                game.Wait(10f);
                 game.Tap("UICanvas/BottomUI/BG/Shop");
-                Assert.False(Engine.FindExisting(UseKanban).GetComponent<Button>().interactable);
-                game.Tap(UseKanban);
-                Assert.Equal(1, game.Save.itemData.Kanban);
-
-                game.Wait(15.5f);
                 Assert.True(Engine.FindExisting(UseKanban).GetComponent<Button>().interactable);
+                game.Tap(UseKanban);
+                Assert.Equal(0, game.Save.itemData.Kanban);
+
+                game.Wait(13f);
+                Assert.True(game.Active("BGCanvas/KanbanEffectUI"));
+                game.Wait(3.5f);   // 15 s from the second one, then the 1 s fade
+                Assert.False(game.Active("BGCanvas/KanbanEffectUI"));
             }
         }
 

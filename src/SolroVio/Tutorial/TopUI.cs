@@ -5,7 +5,6 @@
  * opens the lottery screen while the tutorial has wired it, and a tutorial mask can highlight the
  * money, level or lottery display.
  */
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -68,10 +67,6 @@ namespace SolroVio.Tutorial
             // The top bar stays on screen, so it is not hidden here.
         }
 
-        public override void Release()
-        {
-        }
-
         private void UpdateMoney()
         {
             moneyText.text = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.Money.ToString();
@@ -86,16 +81,7 @@ namespace SolroVio.Tutorial
         {
             PlayerData playerData = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData;
             levelText.text = string.Format(ConstData.LEVEL_TEXT, playerData.Level.ToString());
-
-            LevelPreset preset = Preset<LevelPreset>.Find(playerData.Level);
-            if (preset == null || preset.exp <= 0)
-            {
-                expBar.fillAmount = 1f;
-            }
-            else
-            {
-                expBar.fillAmount = Math.Min(1f, (float)playerData.LevelExp / preset.exp);
-            }
+            expBar.fillAmount = (float)playerData.LevelExp / Preset<LevelPreset>.Find(playerData.Level).exp;
         }
 
         #region 抽獎
@@ -106,7 +92,6 @@ namespace SolroVio.Tutorial
             {
                 tickets.GetChild(i).gameObject.SetActive(i < count);
             }
-            lotteryTimeText.gameObject.SetActive(count < 6);
         }
 
         /// <summary>
@@ -115,15 +100,12 @@ namespace SolroVio.Tutorial
         /// </summary>
         public void SetTicketEnabled(int index, bool enabled)
         {
-            if (index < 0 || index >= tickets.childCount) return;
             tickets.GetChild(index).gameObject.SetActive(enabled);
-            lotteryTimeText.gameObject.SetActive(MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Count < 6);
         }
 
         public void UpdateLotteryText(string text)
         {
             lotteryTimeText.text = text;
-            lotteryTimeText.gameObject.SetActive(MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Count < 6);
         }
 
         /// <summary>
@@ -131,8 +113,6 @@ namespace SolroVio.Tutorial
         /// </summary>
         public void InitializeLotteryUIButton()
         {
-            lotteryButton.interactable = true;
-            lotteryButton.onClick.RemoveListener(openLottery);
             lotteryButton.onClick.AddListener(openLottery);
         }
 
