@@ -20,7 +20,6 @@ namespace Host {
                 else file = args[i];
             }
             Engine.SaveFolder = Path.GetFullPath(string.IsNullOrEmpty(save) ? "save" : save);
-            Directory.CreateDirectory(Engine.SaveFolder);
             Console.WriteLine("save folder: " + Engine.SaveFolder);
             Engine.Log += line => Console.WriteLine("log: " + line);
 
@@ -68,7 +67,6 @@ namespace Host {
                     break;
                 case "resume":
                     Engine.Pause(false);
-                    Engine.Step(Frame);
                     break;
                 case "show":
                     foreach (GameObject root in Engine.Roots) Show(root.transform, 0);
@@ -83,14 +81,14 @@ namespace Host {
         }
 
         // Like GameObject.Find, but "*" matches any name, and an active object that takes raycasts is preferred when
-        // several share a path (customers are named by their ID).
+        // several share a path (customers are named by their ID); null when no active object matches.
         public static GameObject Find(string path) {
             string[] parts = path.Split('/');
             foreach (GameObject root in Engine.Roots) {
                 GameObject hit = Walk(root.transform, parts, 0);
                 if (hit != null) return hit;
             }
-            return Engine.FindExisting(path);
+            return null;
         }
 
         static GameObject Walk(Transform t, string[] parts, int i) {
@@ -108,7 +106,7 @@ namespace Host {
 
         // Prints the active objects as an indented tree, keeping only branches with a text, a button, a toggle or a customer.
         static void Show(Transform t, int depth) {
-            if (!t.gameObject.activeSelf || !Worth(t)) return;
+            if (!Worth(t)) return;
             string label = new string(' ', depth * 2) + t.name;
             Button button = Peek<Button>(t);
             if (button != null) label += button.interactable ? " [button]" : " [button, off]";

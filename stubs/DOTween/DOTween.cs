@@ -10,8 +10,6 @@ namespace DG.Tweening {
     public delegate void TweenCallback();
 
     public enum Ease {
-        Unset,
-        Linear,
         OutQuad,
         OutExpo
     }
@@ -74,10 +72,9 @@ namespace DG.Tweening {
             return tween;
         }
 
-        /// <summary>Drops every running tween (for Engine.Reset).</summary>
+        /// <summary>Drops every running tween (for Engine.Reset, which has cleared the Frame event).</summary>
         internal static void Reset() {
             tweens.Clear();
-            Stubs.Engine.Frame -= Tick;
             hooked = false;
         }
 
@@ -110,8 +107,6 @@ namespace DG.Tweening {
 
         private static float Eased(Ease ease, float t) {
             switch (ease) {
-                case Ease.Linear:
-                    return t;
                 case Ease.OutExpo:
                     return 1f - (float)Math.Pow(2.0, -10.0 * t);
                 default:

@@ -1,5 +1,5 @@
 // Plain stand-in for Easy Save 3 (ES3, ES3Settings, ES3Internal), written for this project.
-// A real key/value store: each save file is a JSON object in Stubs.Engine.SaveFolder (Application.persistentDataPath),
+// A real key/value store: each save file is a JSON object in the save folder the host sets (Stubs.Engine.SaveFolder),
 // one entry per key: { "key": { "__type": "System.Int32", "value": 5 } }. The default file is CatCafePlusData0.es3.
 // A file that cannot be read makes Load throw, as the real library does.
 using System;
@@ -10,14 +10,14 @@ using Newtonsoft.Json.Linq;
 public class ES3Settings {
     internal const string DefaultPath = "CatCafePlusData0.es3";
 
-    /// <summary>File name (relative to the save folder) or an absolute path.</summary>
-    public string path;
+    /// <summary>File name in the save folder.</summary>
+    internal string path;
 
     public ES3Settings() : this(DefaultPath) {
     }
 
     public ES3Settings(string path) {
-        this.path = string.IsNullOrEmpty(path) ? DefaultPath : path;
+        this.path = path;
     }
 
     /// <summary>The real baseSettings carries storage options (location, encryption); here there are none to copy.</summary>
@@ -26,7 +26,6 @@ public class ES3Settings {
 
     internal string FullPath {
         get {
-            if (Path.IsPathRooted(path)) return path;
             string folder = Stubs.Engine.SaveFolder;
             if (string.IsNullOrEmpty(folder)) throw new InvalidOperationException("ES3: Stubs.Engine.SaveFolder is not set");
             return Path.Combine(folder, path);
@@ -67,16 +66,14 @@ public static class ES3 {
         JObject root = ReadFile(file);
         JToken entry;
         if (!root.TryGetValue(key, out entry)) return defaultValue;
-        JObject wrapped = entry as JObject;
-        JToken value = wrapped != null && wrapped["value"] != null ? wrapped["value"] : entry;
-        return value.ToObject<T>(serializer);
+        return entry["value"].ToObject<T>(serializer);
     }
 
     public static bool FileExists(ES3Settings settings) {
         return File.Exists(settings.FullPath);
     }
 
-    /// <summary>Copies the default file to its backup (file name + backupFileSuffix), if the file exists.</summary>
+    /// <summary>Copies the default file to its backup (file name + backupFileSuffix).</summary>
     public static void CreateBackup() {
         ES3Settings settings = new ES3Settings();
         CopyFile(settings, new ES3Settings(settings.path + backupFileSuffix, settings));
@@ -91,31 +88,21 @@ public static class ES3 {
         return true;
     }
 
-    /// <summary>Copies the old file over the new one; nothing happens when the old file does not exist.</summary>
+    /// <summary>Copies the old file over the new one.</summary>
     public static void CopyFile(ES3Settings oldSettings, ES3Settings newSettings) {
-        string from = oldSettings.FullPath;
-        if (!File.Exists(from)) return;
-        string to = newSettings.FullPath;
-        Directory.CreateDirectory(Path.GetDirectoryName(to));
-        File.Copy(from, to, true);
+        File.Copy(oldSettings.FullPath, newSettings.FullPath, true);
     }
 
-    /// <summary>Moves the old file over the new one; nothing happens when the old file does not exist.</summary>
+    /// <summary>Moves the old file over the new one.</summary>
     public static void RenameFile(ES3Settings oldSettings, ES3Settings newSettings) {
-        string from = oldSettings.FullPath;
-        if (!File.Exists(from)) return;
-        string to = newSettings.FullPath;
-        Directory.CreateDirectory(Path.GetDirectoryName(to));
-        File.Move(from, to, true);
+        File.Move(oldSettings.FullPath, newSettings.FullPath, true);
     }
 
     private static JObject ReadFile(string file) {
         try {
             using (var text = new StreamReader(file))
             using (var reader = new JsonTextReader(text) { DateParseHandling = DateParseHandling.None }) {
-                JObject root = JObject.Load(reader);
-                if (reader.Read()) throw new FormatException("ES3: unexpected data after the end of " + file);
-                return root;
+                return JObject.Load(reader);
             }
         } catch (JsonException e) {
             throw new FormatException("ES3: save file " + file + " is corrupt: " + e.Message, e);

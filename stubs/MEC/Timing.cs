@@ -13,10 +13,6 @@ namespace MEC {
         internal CoroutineHandle(int id) {
             this.id = id;
         }
-
-        public bool IsValid {
-            get { return id != 0; }
-        }
     }
 
     public static class Timing {
@@ -45,7 +41,6 @@ namespace MEC {
         }
 
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine) {
-            if (coroutine == null) return new CoroutineHandle();
             if (!hooked) {
                 Stubs.Engine.Frame += Tick;
                 hooked = true;
@@ -60,28 +55,22 @@ namespace MEC {
 
         /// <summary>Yield this to wait the given seconds.</summary>
         public static float WaitForSeconds(float waitTime) {
-            if (float.IsNaN(waitTime)) waitTime = 0f;
             return (float)(Now + waitTime);
         }
 
         /// <summary>Yield this (from inside a coroutine) to wait until the other coroutine has ended.</summary>
         public static float WaitUntilDone(CoroutineHandle otherCoroutine) {
-            if (current == null) {
-                throw new InvalidOperationException("Timing.WaitUntilDone can only be yielded from inside a MEC coroutine.");
-            }
-            if (!running.Contains(otherCoroutine.id)) return 0f;
             current.waitingFor = otherCoroutine.id;
             return float.NaN;
         }
 
-        /// <summary>Drops every coroutine and restarts local time (for Engine.Reset).</summary>
+        /// <summary>Drops every coroutine and restarts local time (for Engine.Reset, which has cleared the Frame event).</summary>
         internal static void Reset() {
             routines.Clear();
             running.Clear();
             current = null;
             localTime = 0.0;
             inTick = false;
-            Stubs.Engine.Frame -= Tick;
             hooked = false;
         }
 
@@ -138,7 +127,6 @@ namespace MEC {
             }
             float value = r.body.Current;
             r.resumeAt = float.IsNaN(value) ? 0.0 : value;
-            if (!float.IsNaN(value)) r.waitingFor = 0;
         }
     }
 }

@@ -1,37 +1,25 @@
 // Plain stand-in for Unity IAP (UnityEngine.Purchasing), written for this project.
 // Billing is a service that is not rebuilt here: initialisation lists the products the code adds (made-up price,
 // the id as title), and every purchase is answered unpaid with OnPurchaseFailed(PaymentDeclined).
-// Only test code can make a purchase succeed, by building a PurchaseEventArgs and calling ProcessPurchase itself.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing {
     public enum ProductType {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult {
-        Complete,
-        Pending
+        Complete
     }
 
+    /// <summary>Initialisation never fails here.</summary>
     public enum InitializationFailureReason {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public enum PurchaseFailureReason {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public interface IStoreListener {
@@ -61,12 +49,9 @@ namespace UnityEngine.Purchasing {
     }
 
     public class ProductDefinition {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) {
+        internal ProductDefinition(string id) {
             this.id = id;
-            this.storeSpecificId = storeSpecificId;
-        }
-
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) {
+            storeSpecificId = id;
         }
 
         public string id { get; private set; }
@@ -74,7 +59,7 @@ namespace UnityEngine.Purchasing {
     }
 
     public class ProductMetadata {
-        public ProductMetadata(string title, string description, string currencyCode, decimal localizedPrice) {
+        internal ProductMetadata(string title, string description, string currencyCode, decimal localizedPrice) {
             localizedTitle = title;
             localizedDescription = description;
             isoCurrencyCode = currencyCode;
@@ -88,21 +73,22 @@ namespace UnityEngine.Purchasing {
     }
 
     public class Product {
-        public Product(ProductDefinition definition, ProductMetadata metadata, bool availableToPurchase = true) {
+        internal Product(ProductDefinition definition, ProductMetadata metadata) {
             this.definition = definition;
             this.metadata = metadata;
-            this.availableToPurchase = availableToPurchase;
         }
 
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get; private set; }
+
+        /// <summary>Every listed product can be bought (the purchase is then declined).</summary>
+        public bool availableToPurchase { get { return true; } }
     }
 
     public class ProductCollection {
         private readonly List<Product> all;
 
-        public ProductCollection(IEnumerable<Product> products) {
+        internal ProductCollection(IEnumerable<Product> products) {
             all = new List<Product>(products);
         }
 
@@ -112,9 +98,9 @@ namespace UnityEngine.Purchasing {
         }
     }
 
+    /// <summary>Never made here: with no payment service no purchase is processed.</summary>
     public class PurchaseEventArgs {
-        public PurchaseEventArgs(Product purchasedProduct) {
-            this.purchasedProduct = purchasedProduct;
+        private PurchaseEventArgs() {
         }
 
         public Product purchasedProduct { get; private set; }
@@ -136,8 +122,7 @@ namespace UnityEngine.Purchasing {
         }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type) {
-            definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -177,7 +162,7 @@ namespace UnityEngine.Purchasing {
 
         /// <summary>Nothing to restore: the callback gets false.</summary>
         public void RestoreTransactions(Action<bool> callback) {
-            if (callback != null) callback(false);
+            callback(false);
         }
     }
 }

@@ -5,15 +5,12 @@ using System.Collections.Generic;
 namespace UnityEngine.EventSystems {
     public class EventSystem : MonoBehaviour {
         private static readonly List<EventSystem> enabledSystems = new List<EventSystem>();
-        private static EventSystem fallback;
 
-        /// <summary>The first live enabled EventSystem; if the scene has none, a plain one without a GameObject.</summary>
+        /// <summary>The first live enabled EventSystem (the café scenes build one), or null.</summary>
         public static EventSystem current {
             get {
                 enabledSystems.RemoveAll(s => s == null);
-                if (enabledSystems.Count > 0) return enabledSystems[0];
-                if (ReferenceEquals(fallback, null)) fallback = new EventSystem();
-                return fallback;
+                return enabledSystems.Count > 0 ? enabledSystems[0] : null;
             }
         }
 

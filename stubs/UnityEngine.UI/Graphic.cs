@@ -6,12 +6,12 @@ namespace UnityEngine.UI {
         private Color m_Color = Color.white;
         private bool m_RaycastTarget = true;
 
-        public virtual Color color {
+        public Color color {
             get { return m_Color; }
             set { m_Color = value; }
         }
 
-        public virtual bool raycastTarget {
+        public bool raycastTarget {
             get { return m_RaycastTarget; }
             set { m_RaycastTarget = value; }
         }
@@ -35,7 +35,7 @@ namespace UnityEngine.UI {
             set { m_FillAmount = value < 0f ? 0f : (value > 1f ? 1f : value); }
         }
 
-        /// <summary>Sizes the rect to the sprite's pixel size (placeholder sprites keep the current size).</summary>
+        /// <summary>Sizes the rect to the sprite's rect (64 x 64 for a placeholder sprite).</summary>
         public void SetNativeSize() {
             RectTransform rt = rectTransform;
             if (m_Sprite == null || rt == null) return;
@@ -47,7 +47,7 @@ namespace UnityEngine.UI {
     public class Text : Graphic {
         private string m_Text = string.Empty;
 
-        public virtual string text {
+        public string text {
             get { return m_Text; }
             set { m_Text = value ?? string.Empty; }
         }

@@ -19,7 +19,6 @@ namespace UnityEngine.UI {
 
         public ButtonClickedEvent onClick {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
 
         public Image image {
@@ -27,7 +26,6 @@ namespace UnityEngine.UI {
         }
 
         internal override void Press() {
-            if (!interactable) return;
             m_OnClick.Invoke();
         }
     }
@@ -41,7 +39,6 @@ namespace UnityEngine.UI {
 
         public ToggleEvent onValueChanged {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         /// <summary>Setting a different value fires onValueChanged; setting the same value does nothing (as in Unity).</summary>
@@ -55,7 +52,6 @@ namespace UnityEngine.UI {
         }
 
         internal override void Press() {
-            if (!interactable) return;
             isOn = !isOn;
         }
     }

@@ -9,7 +9,6 @@ namespace UnityEngine {
 
         [System.NonSerialized] string state = "";
         [System.NonSerialized] float stateTime;
-        [System.NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         internal override void EngineEnable() {
             Enter(controller == null ? null : controller.Default, 0f);
@@ -20,17 +19,18 @@ namespace UnityEngine {
             stateTime = time;
         }
 
+        /// <summary>Enters the state from its start; a state that is already current goes on (as Unity does without a time).</summary>
         public void Play(string stateName) {
-            Enter(stateName, 0f);
+            if (stateName != state) Enter(stateName, 0f);
         }
 
+        /// <summary>Enters the state at that point of it, even when it is already current.</summary>
         public void Play(string stateName, int layer, float normalizedTime) {
             float length = controller == null ? 0f : controller.LengthOf(stateName);
             Enter(stateName, normalizedTime > 0f ? normalizedTime * length : 0f);
         }
 
         public void SetBool(string name, bool value) {
-            bools[name] = value;
             string to = controller == null ? null : controller.BoolTarget(name, value);
             if (to != null && to != state) Enter(to, 0f);
         }
@@ -47,7 +47,6 @@ namespace UnityEngine {
         // Called once a frame by the engine while the object is active.
         internal void Advance(float dt) {
             if (controller == null) return;
-            if (state.Length == 0 && controller.Default != null) Enter(controller.Default, 0f);   // controller given after enable
             stateTime += dt;
             for (int guard = 0; guard < 100; guard++) {
                 float length;
@@ -92,9 +91,6 @@ namespace Stubs {
         readonly Dictionary<string, string> triggers = new Dictionary<string, string>();
         readonly Dictionary<string, string> boolTargets = new Dictionary<string, string>();
 
-        /// <summary>State entered on enable (the first declared state when not set).</summary>
-        public string DefaultState;
-
         /// <summary>length 0 = the state stays; else after `length` seconds it moves to `next` (or stays at its end if next is null).</summary>
         public AnimatorController State(string name, float length = 0f, string next = null) {
             if (!states.ContainsKey(name)) order.Add(name);
@@ -114,8 +110,9 @@ namespace Stubs {
             return this;
         }
 
+        /// <summary>State entered on enable: the first declared state.</summary>
         internal string Default {
-            get { return DefaultState ?? (order.Count > 0 ? order[0] : null); }
+            get { return order.Count > 0 ? order[0] : null; }
         }
 
         internal bool TryGet(string name, out float length, out string next) {

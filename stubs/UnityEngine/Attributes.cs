@@ -1,5 +1,5 @@
 // Plain stand-in for Unity's script attributes: SerializeField, Header, Space, AddComponentMenu. Written for this project.
-// Instantiate copies fields that are public or carry [SerializeField], as Unity's serializer does.
+// They change nothing here; the host's scene builder reads [SerializeField] to give fields the editor's defaults.
 
 namespace UnityEngine {
     [System.AttributeUsage(System.AttributeTargets.Field)]
@@ -8,22 +8,13 @@ namespace UnityEngine {
 
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : System.Attribute {
-        public readonly string header;
-
         public HeaderAttribute(string header) {
-            this.header = header;
         }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
     public class SpaceAttribute : System.Attribute {
-        public readonly float height;
-
-        public SpaceAttribute() : this(8f) {
-        }
-
         public SpaceAttribute(float height) {
-            this.height = height;
         }
     }
 

@@ -53,7 +53,6 @@ namespace UnityEngine {
         internal IEnumerator routine;
         internal bool done;
         internal double resumeAt;     // Engine time to resume at (WaitForSeconds)
-        internal Coroutine waitFor;   // nested coroutine to wait for
         internal int lastFrame;       // frame it last ran in (runs at most once a frame)
 
         internal Coroutine() { }

@@ -38,14 +38,15 @@ namespace Stubs {
         static UnityEngine.UI.Selectable pressed;
 
         // ---------------------------------------------------------------- setup
-        public static string SaveFolder { get; set; } = System.IO.Path.Combine(System.AppContext.BaseDirectory, "SaveData");
+        /// <summary>The folder Easy Save writes in (the host sets it).</summary>
+        public static string SaveFolder { get; set; }
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static string Version { get; set; } = "1.0.0";
 
         public static event System.Action<string> Log;
 
-        public static void Write(string line) {
+        internal static void Write(string line) {
             System.Action<string> log = Log;
             if (log != null) log(line);
         }
@@ -57,11 +58,9 @@ namespace Stubs {
             Write("quit");
         }
 
-        /// <summary>Destroys every object (kept ones too, OnDestroy runs) and clears queues, input, scenes, prefabs and time.</summary>
+        /// <summary>Destroys every object (kept ones too, OnDestroy runs) and clears queues, frame handlers, input, scenes, prefabs and time.</summary>
         public static void Reset() {
-            for (int pass = 0; pass < 10 && roots.Count > 0; pass++) {
-                foreach (GameObject g in roots.ToArray()) DestroyNow(g);
-            }
+            foreach (GameObject g in roots.ToArray()) DestroyNow(g);
             foreach (GameObject p in prefabs.Values) {
                 if (!UnityEngine.Object.IsNull(p)) MarkDestroyed(p.transform);
             }
@@ -86,9 +85,7 @@ namespace Stubs {
             lastMouse = Vector3.zero;
             pressed = null;
             Pointer = null;
-            Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            Platform = RuntimePlatform.Android;
-            Version = "1.0.0";
+            Frame = null;
             DG.Tweening.TweenRunner.Reset();
             MEC.Timing.Reset();
         }
@@ -102,7 +99,7 @@ namespace Stubs {
             prefabs.Remove(path);
         }
 
-        public static bool BuildingAsset { get { return assetDepth > 0; } }
+        internal static bool BuildingAsset { get { return assetDepth > 0; } }
 
         internal static bool AutoBuildNow { get { return sceneDepth > 0 || assetDepth > 0; } }
 
@@ -128,9 +125,7 @@ namespace Stubs {
         }
 
         // ---------------------------------------------------------------- running
-        public static event System.Action<float> Frame;
-
-        public static int FrameCount { get { return frameCount; } }
+        internal static event System.Action<float> Frame;
 
         public static void LoadFirstScene(string name) {
             QueueScene(name);
@@ -241,18 +236,18 @@ namespace Stubs {
         }
 
         // ---------------------------------------------------------------- input
-        public static GameObject Pointer { get; set; }
+        internal static GameObject Pointer { get; set; }
 
         internal static Vector3 mousePosition {
             get { return UnityEngine.Object.IsNull(Pointer) ? lastMouse : Pointer.transform.position; }
         }
 
-        public static void PointerDown(GameObject target) {
+        internal static void PointerDown(GameObject target) {
             Pointer = target;
             pendingDown = true;
         }
 
-        public static void PointerUp() {
+        internal static void PointerUp() {
             pendingUp = true;
         }
 
@@ -369,18 +364,6 @@ namespace Stubs {
 
         internal static void RemoveRoot(GameObject g) {
             roots.Remove(g);
-        }
-
-        internal static List<Transform> RootTransforms(GameObject g) {
-            if (!roots.Contains(g)) return null;
-            return roots.ConvertAll(r => r.transform);
-        }
-
-        internal static void SetRootIndex(GameObject g, int index) {
-            if (!roots.Remove(g)) return;
-            if (index < 0) index = 0;
-            if (index > roots.Count) index = roots.Count;
-            roots.Insert(index, g);
         }
 
         internal static void Defer(int delta) {
@@ -513,15 +496,11 @@ namespace Stubs {
                 messages[key] = m;
             }
             if (m == null) return;
-            object result;
             try {
-                result = m.Invoke(mb, args.Length == 0 ? null : args);
+                m.Invoke(mb, args.Length == 0 ? null : args);
             } catch (TargetInvocationException e) {
                 Write("Exception in " + type.Name + "." + message + ": " + e.InnerException);
-                return;
             }
-            IEnumerator routine = result as IEnumerator;
-            if (routine != null) StartCoroutine(mb, routine);
         }
 
         // ---------------------------------------------------------------- coroutines
@@ -548,25 +527,12 @@ namespace Stubs {
                 Write("Exception in coroutine of " + co.owner.GetType().Name + ": " + e);
                 more = false;
             }
-            co.resumeAt = 0;
-            co.waitFor = null;
             if (!more) {
                 co.done = true;
                 return;
             }
-            object y = co.routine.Current;
-            WaitForSeconds w = y as WaitForSeconds;
-            if (w != null) {
-                co.resumeAt = time + w.seconds;
-                return;
-            }
-            Coroutine nested = y as Coroutine;
-            if (nested != null) {
-                co.waitFor = nested;
-                return;
-            }
-            IEnumerator inner = y as IEnumerator;
-            if (inner != null) co.waitFor = StartCoroutine(co.owner, inner);
+            WaitForSeconds w = co.routine.Current as WaitForSeconds;
+            co.resumeAt = w == null ? 0 : time + w.seconds;
         }
 
         static void RunCoroutines() {
@@ -577,7 +543,6 @@ namespace Stubs {
                     continue;
                 }
                 if (co.lastFrame == frameCount) continue;
-                if (co.waitFor != null && !co.waitFor.done) continue;
                 if (time + 1e-5 < co.resumeAt) continue;
                 co.lastFrame = frameCount;
                 Resume(co);

@@ -14,9 +14,6 @@ namespace UnityEngine {
         /// <summary>Stub only: children looked up with Transform.Find are made on demand, and GetComponent adds a missing component.</summary>
         public bool AutoBuild;
 
-        public GameObject() : this("New Game Object") {
-        }
-
         public GameObject(string name) {
             objName = name ?? "";
             AutoBuild = Stubs.Engine.AutoBuildNow;

@@ -14,12 +14,9 @@ namespace UnityEngine {
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")"; }
     }
 
     public struct Vector3 {
@@ -56,38 +53,14 @@ namespace UnityEngine {
             if (dist <= maxDistanceDelta || dist == 0f) return target;
             return current + d * (maxDistanceDelta / dist);
         }
-
-        public override string ToString() {
-            return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")";
-        }
     }
 
+    /// <summary>A rotation. Nothing here reads one (positions ignore rotation), so it carries no value.</summary>
     public struct Quaternion {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        public static Quaternion identity { get { return new Quaternion(); } }
 
-        public Quaternion(float x, float y, float z, float w) {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
-
-        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-        /// <summary>Rotation by z, then x, then y degrees (Unity's order).</summary>
         public static Quaternion Euler(float x, float y, float z) {
-            double r = System.Math.PI / 360.0;   // half angle in radians per degree
-            double cx = System.Math.Cos(x * r), sx = System.Math.Sin(x * r);
-            double cy = System.Math.Cos(y * r), sy = System.Math.Sin(y * r);
-            double cz = System.Math.Cos(z * r), sz = System.Math.Sin(z * r);
-            return new Quaternion(
-                (float)(sx * cy * cz + cx * sy * sz),
-                (float)(cx * sy * cz - sx * cy * sz),
-                (float)(cx * cy * sz - sx * sy * cz),
-                (float)(cx * cy * cz + sx * sy * sz));
+            return new Quaternion();
         }
     }
 
@@ -104,26 +77,16 @@ namespace UnityEngine {
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1f) {
-        }
-
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-
-        public override string ToString() {
-            return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")";
-        }
     }
 
+    /// <summary>Only the size is kept (Sprite.rect is read for it).</summary>
     public struct Rect {
-        public float x;
-        public float y;
         public float width;
         public float height;
 
         public Rect(float x, float y, float width, float height) {
-            this.x = x;
-            this.y = y;
             this.width = width;
             this.height = height;
         }
@@ -160,7 +123,7 @@ namespace UnityEngine {
             return rng.Next(min, max);
         }
 
-        /// <summary>Both ends inclusive.</summary>
+        /// <summary>min inclusive, max exclusive (System.Random.NextDouble is below 1).</summary>
         public static float Range(float min, float max) {
             return min + (float)rng.NextDouble() * (max - min);
         }

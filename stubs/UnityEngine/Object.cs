@@ -39,16 +39,6 @@ namespace UnityEngine {
 
         public override int GetHashCode() { return instanceId; }
 
-        public override string ToString() { return GetName() + " (" + GetType().FullName + ")"; }
-
-        // A copy of a plain asset (Sprite, TextAsset ...) for Instantiate.
-        internal Object CloneAsset() {
-            Object o = (Object)MemberwiseClone();
-            o.instanceId = ++nextId;
-            o.destroyed = false;
-            return o;
-        }
-
         public static T Instantiate<T>(T original) where T : Object {
             return Stubs.Cloner.Instantiate(original, null);
         }

@@ -1,6 +1,7 @@
 // Plain stand-in for Unity's platform services: Time, Input, KeyCode, Screen, Application, NetworkReachability,
-// RuntimePlatform and Debug. Written for this project. The values come from Stubs.Engine (the host sets them);
-// Application.OpenURL/Quit and Debug.Log are reported through Stubs.Engine.Log.
+// RuntimePlatform and Debug. Written for this project. The values come from Stubs.Engine (time and input as the host
+// feeds them; a reachable network, Android and version 1.0.0); Application.OpenURL/Quit and Debug.Log are reported
+// through Stubs.Engine.Log.
 
 namespace UnityEngine {
     public static class Time {
@@ -8,7 +9,6 @@ namespace UnityEngine {
     }
 
     public enum KeyCode {
-        None = 0,
         Escape = 27,
     }
 
@@ -34,18 +34,12 @@ namespace UnityEngine {
     }
 
     public enum RuntimePlatform {
-        OSXEditor = 0,
         OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
     }
 
     public static class Application {
-        static int frameRate = -1;
-
         public static void OpenURL(string url) {
             Stubs.Engine.Write("open url: " + url);
         }
@@ -58,20 +52,12 @@ namespace UnityEngine {
 
         public static RuntimePlatform platform { get { return Stubs.Engine.Platform; } }
 
+        /// <summary>Nothing is rendered, so the frame rate is the host's frame step.</summary>
         public static int targetFrameRate {
-            get { return frameRate; }
-            set { frameRate = value; }
+            set { }
         }
 
         public static string version { get { return Stubs.Engine.Version; } }
-
-        public static string persistentDataPath {
-            get {
-                string dir = Stubs.Engine.SaveFolder;
-                System.IO.Directory.CreateDirectory(dir);
-                return dir;
-            }
-        }
     }
 
     public static class Debug {

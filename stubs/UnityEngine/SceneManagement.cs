@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement {
             sceneName = name ?? "";
         }
 
-        public string name { get { return sceneName ?? ""; } }
+        public string name { get { return sceneName; } }
     }
 
     public static class SceneManager {

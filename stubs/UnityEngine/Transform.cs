@@ -8,7 +8,6 @@ namespace UnityEngine {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 localPos = Vector3.zero;
-        Quaternion localRot = Quaternion.identity;
         Vector3 localScl = Vector3.one;
 
         internal Transform() { }
@@ -27,9 +26,9 @@ namespace UnityEngine {
             set { localPos = value; }
         }
 
+        /// <summary>Nothing reads a rotation here, so none is kept.</summary>
         public Quaternion localRotation {
-            get { return localRot; }
-            set { localRot = value; }
+            set { }
         }
 
         public Vector3 localScale {
@@ -57,12 +56,9 @@ namespace UnityEngine {
             SetParent(parent, true);
         }
 
-        public void SetParent(Transform parent, bool worldPositionStays) {
+        internal void SetParent(Transform parent, bool worldPositionStays) {
             if (Object.IsNull(parent)) parent = null;
             if (ReferenceEquals(parent, parentT)) return;
-            for (Transform t = parent; !ReferenceEquals(t, null); t = t.parentT) {
-                if (ReferenceEquals(t, this)) return;   // cannot go under itself
-            }
             bool was = go.activeInHierarchy;
             Vector3 world = position, lossy = lossyScale;
             if (ReferenceEquals(parentT, null)) Stubs.Engine.RemoveRoot(go);
@@ -77,9 +73,6 @@ namespace UnityEngine {
                 Vector3 p = parent.position, s = parent.lossyScale;
                 localPos = new Vector3(Div(world.x - p.x, s.x), Div(world.y - p.y, s.y), Div(world.z - p.z, s.z));
                 localScl = new Vector3(Div(lossy.x, s.x), Div(lossy.y, s.y), Div(lossy.z, s.z));
-            } else if (worldPositionStays) {
-                localPos = world;
-                localScl = lossy;
             }
             bool now = go.activeInHierarchy;
             if (was && !now) Stubs.Engine.Deactivate(go);
@@ -88,20 +81,12 @@ namespace UnityEngine {
 
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-        List<Transform> Siblings {
-            get { return ReferenceEquals(parentT, null) ? Stubs.Engine.RootTransforms(go) : parentT.children; }
-        }
-
+        // Sibling order is kept among a parent's children (the game orders no root objects).
         public int GetSiblingIndex() {
-            List<Transform> list = Siblings;
-            return list == null ? 0 : list.IndexOf(this);
+            return parentT.children.IndexOf(this);
         }
 
         public void SetSiblingIndex(int index) {
-            if (ReferenceEquals(parentT, null)) {
-                Stubs.Engine.SetRootIndex(go, index);
-                return;
-            }
             List<Transform> list = parentT.children;
             list.Remove(this);
             if (index < 0) index = 0;
@@ -155,7 +140,6 @@ namespace UnityEngine {
 
         internal virtual void CopyFrom(Transform src) {
             localPos = src.localPos;
-            localRot = src.localRot;
             localScl = src.localScl;
         }
     }

@@ -19,21 +19,10 @@ namespace Utage {
         private float scenarioLeft;
         private bool hooked;
 
-        /// <summary>The "GraphicManager" child object (made on first use when the scene has none).</summary>
+        /// <summary>The component on the "GraphicManager" child the scene builds.</summary>
         public AdvGraphicManager GraphicManager {
             get {
-                if (graphicManager == null) {
-                    Transform child = transform.Find("GraphicManager");
-                    GameObject go;
-                    if (child == null) {
-                        go = new GameObject("GraphicManager");
-                        go.transform.SetParent(transform);
-                    } else {
-                        go = child.gameObject;
-                    }
-                    graphicManager = go.GetComponent<AdvGraphicManager>();
-                    if (graphicManager == null) graphicManager = go.AddComponent<AdvGraphicManager>();
-                }
+                if (graphicManager == null) graphicManager = transform.Find("GraphicManager").GetComponent<AdvGraphicManager>();
                 return graphicManager;
             }
         }
@@ -74,12 +63,6 @@ namespace Utage {
         }
 
         private void OnFrame(float dt) {
-            if (this == null) {
-                // The engine object was destroyed: nothing runs any more.
-                Stubs.Engine.Frame -= OnFrame;
-                hooked = false;
-                return;
-            }
             scenarioLeft -= dt;
             if (scenarioLeft <= 1e-5f) {
                 isEndScenario = true;
@@ -93,15 +76,17 @@ namespace Utage {
     }
 
     public class AdvMessageWindowManager {
-        public string CurrentWindowName { get; private set; }
-
+        /// <summary>Nothing is shown, so there is no window to switch.</summary>
         public void ChangeCurrentWindow(string name) {
-            CurrentWindowName = name;
         }
     }
 
     public class AdvConfig {
-        public bool IsSkipUnread { get; set; }
+        /// <summary>Every scenario runs its one second, so this changes nothing.</summary>
+        public bool IsSkipUnread {
+            set { }
+        }
+
         public bool IsSkip { get; set; }
     }
 
@@ -113,7 +98,10 @@ namespace Utage {
     }
 
     public class SoundManager {
-        public float BgmVolume { get; set; } = 1f;
+        /// <summary>No sound is played, so this changes nothing.</summary>
+        public float BgmVolume {
+            set { }
+        }
 
         public void StopBgm() {
         }

@@ -337,8 +337,7 @@ namespace CatCafe.Tests {
                 Assert.Equal(1, game.Save.itemData.Cake);
                 Assert.True(game.Save.AchievementData[11].IsReceived);
                 Assert.True(game.Active(Achievements + "12/ReceivedMark"));
-                game.Tap(Achievements + "12/ReceiveBtn");
-                Assert.Equal(1, game.Save.itemData.Cake);
+                Assert.False(game.Active(Achievements + "12/ReceiveBtn"));   // no button left to claim it again
 
                 game.RestartInCafe();
                 Assert.True(game.Save.AchievementData[11].IsReceived);
