@@ -61,6 +61,18 @@ namespace CatCafe.Tests {
             return game;
         }
 
+        /// <summary>A save at Level_2_1 that has reached level 2 in the café, started again: day 2's first line.</summary>
+        static Game AtDay2() {
+            Game game = AtState(TutorialState.Level_2_1);
+            game.WaitFor(() => game.Scene == "MainScene");
+            game.Save.playerData.Level = 2;
+            game.Save.playerData.SaveLevel();
+            game.Restart();
+            game.WaitFor(() => game.Scene == "TutorialScene");
+            game.Wait(3.1f);
+            return game;
+        }
+
         [Fact]
         public void FirstStartPlaysOpeningStoryThenTutorial() {
             using (Game game = new Game()) {
@@ -168,14 +180,8 @@ namespace CatCafe.Tests {
 
         [Fact]
         public void RestartResumesSavedDay() {
-            using (Game game = AtState(TutorialState.Level_2_1)) {
+            using (Game game = AtDay2()) {
                 // Day 2 waits in the café for level 2.
-                game.WaitFor(() => game.Scene == "MainScene");
-                game.Save.playerData.Level = 2;
-                game.Save.playerData.SaveLevel();
-                game.Restart();
-                game.WaitFor(() => game.Scene == "TutorialScene");
-                game.Wait(3.1f);
                 Shows(game, 13);
 
                 game.Save.TutorialData.SetTutorialState(TutorialState.Level_2_2);
@@ -201,13 +207,7 @@ namespace CatCafe.Tests {
 
         [Fact]
         public void LostDuelIsFoughtAgain() {
-            using (Game game = AtState(TutorialState.Level_2_1)) {
-                game.WaitFor(() => game.Scene == "MainScene");
-                game.Save.playerData.Level = 2;
-                game.Save.playerData.SaveLevel();
-                game.Restart();
-                game.WaitFor(() => game.Scene == "TutorialScene");
-                game.Wait(3.1f);
+            using (Game game = AtDay2()) {
                 Next(game, 5);
                 game.WaitFor(() => game.Active(PK + "SelectOption/HpButton"), 10);
                 game.Tap(PK + "SelectOption/HpButton");
