@@ -398,6 +398,9 @@ namespace CatCafe.Tests {
         public void Options_PartnerHomepageLinkOpensItsSiteAndGivesACakeOnce() {
             using (Game game = Game.InCafe()) {
                 game.Tap(Top + "OptionBtn");
+                game.Tap(Option + "Setup/Comment");
+                game.Tap(Dialog2 + "Button1");
+                Assert.Equal(1, game.Logged("open url: https://play.google.com/store/apps/details?id="));   // the review link
                 game.Tap(Option + "RightBtn");
                 Assert.Equal("2 / 3", game.Text(Option + "PageCount"));
                 game.Tap(Option + "Cooperation/HomePage");
