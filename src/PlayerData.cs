@@ -155,7 +155,7 @@ public class PlayerData : ISaveData
         ES3.Save<int>("IsTraining", isTraining);
 
         ES3.Save<int>("NowClerkID", nowClerkID);
-        SaveClerkClothIndex();
+        ES3.Save<int>("NowClerkClothIndex", NowClerkClothIndex);
         ES3.Save<int>("NowDecorationID", nowDecorationID);
         ES3.Save<DateTime>("OffLineDateTime", OffLineDateTime);
 

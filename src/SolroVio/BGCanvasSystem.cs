@@ -18,6 +18,10 @@ namespace SolroVio {
         GameObject kanbanEffectUI;
         CanvasGroup kanbanCanvasGroup;
 
+        // Kept so Release removes the same delegates Initialize registered.
+        System.Action onKanbanEffectStart;
+        System.Action onKanbanEffectEnd;
+
         /// <summary>
         /// Needs MainManager's BgCanvasControl to hold "BG/Decoration" and "KanbanEffectUI"; if
         /// either is missing, this throws.
@@ -32,35 +36,25 @@ namespace SolroVio {
             SetDectorationSprite(id);
 
             // Both the ad customer bonus and the signboard events drive the same effect.
-            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddStart.Register(() => {
+            onKanbanEffectStart = () => {
                 SetKanbanEffectUI(true);
-            });
-            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddEnd.Register(() => {
+            };
+            onKanbanEffectEnd = () => {
                 SetKanbanEffectUI(false);
-            });
+            };
+            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddStart.Register(onKanbanEffectStart);
+            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddEnd.Register(onKanbanEffectEnd);
 
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Register(() => {
-                SetKanbanEffectUI(true);
-            });
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Register(() => {
-                SetKanbanEffectUI(false);
-            });
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Register(onKanbanEffectStart);
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Register(onKanbanEffectEnd);
         }
 
         public void Release() {
-            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddStart.Register(() => {
-                SetKanbanEffectUI(true);
-            });
-            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddEnd.Register(() => {
-                SetKanbanEffectUI(false);
-            });
+            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddStart.Remove(onKanbanEffectStart);
+            MonoInstance<MainManager>.GetInstance().observerEvent.AdsCusAddEnd.Remove(onKanbanEffectEnd);
 
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Remove(() => {
-                SetKanbanEffectUI(true);
-            });
-            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Remove(() => {
-                SetKanbanEffectUI(false);
-            });
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectStart.Remove(onKanbanEffectStart);
+            MonoInstance<MainManager>.GetInstance().observerEvent.KanbanEffectEnd.Remove(onKanbanEffectEnd);
         }
         /// <summary>
         /// 設定背景圖案

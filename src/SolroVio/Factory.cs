@@ -60,13 +60,13 @@ namespace SolroVio
                     {
                         Core.GetUI<ClickObjectUI>().BossAppearClickCount += args[0];
                         // The new threshold has no effect on the running count until it is
-                        // refreshed. Undoing does not refresh, so the old threshold can stay in
-                        // effect until the next refresh.
+                        // refreshed, so both using and undoing refresh it.
                         Core.GetUI<ClickObjectUI>().RefreshBossClickCount();
                     };
                     onUnUsed = () =>
                     {
                         Core.GetUI<ClickObjectUI>().BossAppearClickCount = 35;
+                        Core.GetUI<ClickObjectUI>().RefreshBossClickCount();
                     };
                     break;
                 case ClerkSkillType.EloquenceAttack:

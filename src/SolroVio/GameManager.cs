@@ -144,6 +144,7 @@ namespace SolroVio {
         /// </summary>
         protected void OnApplicationQuit() {
             Singleton<AudioController>.Instance.StopBGM();
+            if (!initData) return;
             SaveExitData();
         }
 

@@ -94,6 +94,8 @@ namespace SolroVio
             ShowUIEvent();
 
             CanvasGroup canvasGroup = GetCanvasGroup();
+            // A fade-out left running by Hide is stopped, so its end does not hide the panel again.
+            canvasGroup.DOKill();
             canvasGroup.interactable = true;
 
             if (FadeIn)

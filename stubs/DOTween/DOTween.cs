@@ -23,6 +23,7 @@ namespace DG.Tweening {
         internal bool done;
 
         internal abstract bool TargetAlive { get; }
+        internal abstract object Target { get; }
         internal abstract void Apply(float t);
     }
 
@@ -54,6 +55,10 @@ namespace DG.Tweening {
             }
         }
 
+        internal override object Target {
+            get { return target; }
+        }
+
         internal override void Apply(float t) {
             setter(t >= 1f ? to : lerp(from, to, t));
         }
@@ -70,6 +75,18 @@ namespace DG.Tweening {
             }
             tweens.Add(tween);
             return tween;
+        }
+
+        /// <summary>Stops the target's running tweens without completing them; returns how many.</summary>
+        internal static int Kill(object target) {
+            int killed = 0;
+            foreach (Tween tween in tweens) {
+                if (!tween.done && ReferenceEquals(tween.Target, target)) {
+                    tween.done = true;
+                    killed++;
+                }
+            }
+            return killed;
         }
 
         /// <summary>Drops every running tween (for Engine.Reset, which has cleared the Frame event).</summary>
@@ -137,6 +154,10 @@ namespace DG.Tweening {
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) {
             return TweenRunner.Add(new ValueTweener<float>(target, target.alpha, endValue, duration, TweenRunner.Lerp,
                 a => target.alpha = a));
+        }
+
+        public static int DOKill(this Component target) {
+            return TweenRunner.Kill(target);
         }
 
         public static Tweener DOColor(this Image target, Color endValue, float duration) {

@@ -100,6 +100,12 @@ namespace CatCafe.Tests {
 
                 game.RestartInCafe();
                 Assert.Equal(1, game.Save.playerData.NowClerkID);
+
+                // The full player save writes the outfit too.
+                game.Save.playerData.NowClerkClothIndex = 1;
+                game.Save.playerData.Save();
+                game.RestartInCafe();
+                Assert.Equal(1, game.Save.playerData.NowClerkClothIndex);
             }
         }
 

@@ -581,6 +581,7 @@ namespace SolroVio.Tutorial
                     {
                         // The boss click threshold goes back to its base of 35.
                         Core.GetUI<ClickObjectUI>().BossAppearClickCount = 35;
+                        Core.GetUI<ClickObjectUI>().RefreshBossClickCount();
                     };
                     break;
 
