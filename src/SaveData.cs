@@ -101,7 +101,7 @@ public class LotteryData : ISaveData
 
         // With nothing saved, the first completion is 300 seconds after load and the count starts
         // full at 6.
-        CompleteTime = Load(hash + "CompleteTime", System.DateTime.Now.AddSeconds(300f));
+        CompleteTime = Load(hash + "CompleteTime", System.DateTime.Now.AddSeconds(ConstData.LOTTERY_TICKET_TIME));
         Count = Load(hash + "Count", 6);
         isLoading = false;
     }
@@ -292,7 +292,7 @@ public class SaveSystem
         int nextLevel = playerData.Level + 1;
 
         //最大レベルなら処理を終了
-        if (nextLevel > 20)
+        if (nextLevel > ConstData.LEVEL_MAX)
         {
             return;
         }
@@ -334,7 +334,7 @@ public class SaveSystem
 
         var nextMoney = playerData.Money + addMoney;
         // Money stays between 0 and 99999999, so a large loss floors at zero.
-        nextMoney = Mathf.Clamp(nextMoney, 0, 99999999);
+        nextMoney = Mathf.Clamp(nextMoney, 0, ConstData.MONEY_MAX);
 
         playerData.Money = nextMoney;
 
@@ -425,7 +425,7 @@ public class SaveSystem
             return;
 
         var nextcatMoney = itemData.CatMoney + addCatMoney;
-        nextcatMoney = Mathf.Clamp(nextcatMoney, 0, 99999999);
+        nextcatMoney = Mathf.Clamp(nextcatMoney, 0, ConstData.MONEY_MAX);
         itemData.CatMoney = nextcatMoney;
         itemData.SaveCatMoney();
 
@@ -445,7 +445,7 @@ public class SaveSystem
             return;
 
         var nextKanban = itemData.Kanban + addKanban;
-        nextKanban = Mathf.Clamp(nextKanban, 0, 999999);
+        nextKanban = Mathf.Clamp(nextKanban, 0, ConstData.ITEM_COUNT_MAX);
         itemData.Kanban = nextKanban;
         itemData.SaveKanban();
     }
@@ -456,7 +456,7 @@ public class SaveSystem
             return;
 
         var nextCake = itemData.Cake + addCake;
-        nextCake = Mathf.Clamp(nextCake, 0, 999999);
+        nextCake = Mathf.Clamp(nextCake, 0, ConstData.ITEM_COUNT_MAX);
         itemData.Cake = nextCake;
         itemData.SaveCake();
     }
@@ -467,7 +467,7 @@ public class SaveSystem
             return;
 
         var nextCoffeebeans = itemData.CoffeeBeans + addCoffeeBeans;
-        nextCoffeebeans = Mathf.Clamp(nextCoffeebeans, 0, 999999);
+        nextCoffeebeans = Mathf.Clamp(nextCoffeebeans, 0, ConstData.ITEM_COUNT_MAX);
         itemData.CoffeeBeans = nextCoffeebeans;
         itemData.SaveCoffeeBeans();
     }

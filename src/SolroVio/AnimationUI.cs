@@ -65,7 +65,7 @@ namespace SolroVio
                 // The scene is filled toward the offline maximum, at most 5 customers per run, and
                 // a negative gap becomes 0. Max 8 with 1 present gives 7, clamped to 5.
                 int count = Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine - custmerSystem.GetCurrentCustomerCount();
-                count = Mathf.Clamp(count, 0, 5);
+                count = Mathf.Clamp(count, 0, ConstData.CARTON_OPEN_CUSTOMER_COUNT);
 
                 for (int i = 0; i < count; i++)
                 {

@@ -65,7 +65,7 @@ namespace SolroVio
             MonoInstance<MainManager>.GetInstance().observerEvent.BossPkEnd.Register(onBossPkEnd);
 
             // With 10, each tap raises the fill by 0.1.
-            ButtonClickCount = 10;
+            ButtonClickCount = ConstData.ADD_CUSTOMER_BUTTON_CLICK_COUNT;
         }
 
         public void EnableMenuButton(bool enable)

@@ -85,7 +85,7 @@ namespace SolroVio
             // 報酬のテキストデフォルトは敗北
             MonoInstance<GameManager>.GetInstance().SetUtageParameter("IsWin", false);
             
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", 0);
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", (int)MiniGameType.Apologize);
             
             // enable stays as it was here, so Update does nothing until an option handler sets it
             // true.
@@ -135,7 +135,7 @@ namespace SolroVio
         {
             enable = true;
             state = PKState.PKing;
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", 1);
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", (int)MiniGameType.Touch);
             game = new TouchGame(bossID);
         }
 
@@ -144,7 +144,7 @@ namespace SolroVio
             enable = true;
             state = PKState.PKing;
 
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", 2);
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", (int)MiniGameType.TouchPlus);
             game = new TouchPlusGame(bossID);
         }
         
@@ -154,7 +154,7 @@ namespace SolroVio
             state = PKState.PKing;
 
             // 謝罪選択のための設定
-            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", 0);
+            MonoInstance<GameManager>.GetInstance().SetUtageParameter("GameType", (int)MiniGameType.Apologize);
             // Apologize also runs through IMiniGame, so the end, reward and talk steps treat it
             // like a game and branch on IsType.
             game = new ApologizeGame();

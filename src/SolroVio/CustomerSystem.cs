@@ -37,7 +37,7 @@ namespace SolroVio
 
             // The carton and shiba inu are made once and reused by toggling active, so they stay
             // in OnClickObjects for good.
-            Carton = new Carton(carton, 10);
+            Carton = new Carton(carton, ConstData.ON_CLICK_COUNT_CARTON);
             this.OnClickObjects.Add(Carton);
 
             GameObject shibaInu = GameObject.Instantiate(Resources.Load<GameObject>(OBJECT_PATH + "ShibaInu"));

@@ -29,7 +29,7 @@ namespace SolroVio
                     // onUnUsed below.
                     onUnUsed = () =>
                     {
-                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine = 20;
+                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine = ConstData.AUTO_ADD_OFF_LINE_MAX_CUSTOMER_COUNT;
                     };
                     break;
                 case ClerkSkillType.ClickAddCustomer:
@@ -40,7 +40,7 @@ namespace SolroVio
                     };
                     onUnUsed = () =>
                     {
-                        Core.GetUI<BottomUI>().ButtonClickCount = 10;
+                        Core.GetUI<BottomUI>().ButtonClickCount = ConstData.ADD_CUSTOMER_BUTTON_CLICK_COUNT;
                     };
                     break;
                 case ClerkSkillType.CartonAppear:
@@ -65,7 +65,7 @@ namespace SolroVio
                     };
                     onUnUsed = () =>
                     {
-                        Core.GetUI<ClickObjectUI>().BossAppearClickCount = 35;
+                        Core.GetUI<ClickObjectUI>().BossAppearClickCount = ConstData.BOSS_APPEAR_COUNT;
                         Core.GetUI<ClickObjectUI>().RefreshBossClickCount();
                     };
                     break;
@@ -86,7 +86,7 @@ namespace SolroVio
                     };
                     onUnUsed = () =>
                     {
-                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OnLine = 15;
+                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OnLine = ConstData.AUTO_ADD_ON_LINE_MAX_CUSTOMER_COUNT;
                     };
                     break;
                 default:

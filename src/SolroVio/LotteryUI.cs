@@ -63,8 +63,8 @@ namespace SolroVio
             {
                 TimeSpan dy = DateTime.Now - MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime;
                 double s = Math.Abs(dy.TotalSeconds);
-                int num = (int)Math.Floor(s / 300);
-                MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(300);
+                int num = (int)Math.Floor(s / ConstData.LOTTERY_TICKET_TIME);
+                MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(ConstData.LOTTERY_TICKET_TIME);
                 MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.AddCount(num + 1);
                 MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Save();
                 Core.GetUI<TopUI>().UpdateTicketDisplay();
@@ -88,7 +88,7 @@ namespace SolroVio
 
         private void RefreshCompleteTime()
         {
-            MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(300);
+            MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(ConstData.LOTTERY_TICKET_TIME);
             MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Save();
         }
 

@@ -262,12 +262,12 @@ namespace SolroVio
 
         public void SetCartonDuration()
         {
-            cartonDuration = 10.0f;
+            cartonDuration = ConstData.CARTION_DURATION;
         }
 
         public void SetShibaInuDuration()
         {
-            shibaInuDuration = 20.0f;
+            shibaInuDuration = ConstData.SHIBAINU_DURATION;
         }
 
 
@@ -281,7 +281,7 @@ namespace SolroVio
             // 現在の日時との時間差を求める（単位：秒）
             double differenceTotalSeconds = Tools.CompareDateTimeToSeconds(System.DateTime.Now, dateTime);
             // 差があった分、一分辺りに一人が生成
-            int accumulationCount = (int)System.Math.Floor(differenceTotalSeconds / 60.0);
+            int accumulationCount = (int)System.Math.Floor(differenceTotalSeconds / ConstData.AUTO_ADD_CUSTOMER_OFF_LINE_CYCLE_TIME);
             // オフラインの定員（お客の最大数 - 現在の数）。0未満なら0に収まる。
             int offLineMaxCount = Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine - customerSystem.GetCurrentCustomerCount();
             // When already above the offline maximum, the limit becomes 0 instead of a negative
@@ -389,7 +389,7 @@ namespace SolroVio
         {
             MonoInstance<MainManager>.GetInstance().observerEvent.ShowAds.Notify();
 
-            adsNoClickInuTime = 20.0f;
+            adsNoClickInuTime = ConstData.ADS_NO_CLICK_DURATION;
             adsState = AdsState.Show;
         }
 
@@ -399,10 +399,10 @@ namespace SolroVio
         /// </summary>
         private void AdsCusAddStartEvent()
         {
-            adsInuTime = 8.0f;
+            adsInuTime = ConstData.ADS_DURATION;
             adsState = AdsState.ShowAndActive;
 
-            SetKanbanDuration(8.0f);
+            SetKanbanDuration(ConstData.ADS_DURATION);
             SetKanbanAddCusTime();
 
             kanbanEffect = true;
@@ -445,14 +445,14 @@ namespace SolroVio
 
         private void UseKanbanItem()
         {
-            SetKanbanDuration(15.0f);
+            SetKanbanDuration(ConstData.KANBAN_DURATION);
             SetKanbanAddCusTime();
             kanbanEffect = true;
         }
 
         private void SetKanbanAddCusTime()
         {
-            kanbanAddCusTime = 0.25f;
+            kanbanAddCusTime = ConstData.KANBAN_ADD_CUS_DURATION;
         }
 
         private void SetKanbanDuration(float time)

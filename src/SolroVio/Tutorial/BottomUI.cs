@@ -66,7 +66,7 @@ namespace SolroVio.Tutorial
                 EnableMenuButton(true);
             });
             // Ten clicks fill the bar once.
-            ButtonClickCount = 10;
+            ButtonClickCount = ConstData.ADD_CUSTOMER_BUTTON_CLICK_COUNT;
         }
 
         //打開或關閉Menu按鈕，會隨著Boss出現而打開或關閉。

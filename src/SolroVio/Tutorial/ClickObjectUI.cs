@@ -71,10 +71,10 @@ namespace SolroVio.Tutorial
                 CurrentBossAppearClickCount--;
             });
 
-            MaxCustomerCount_OffLine = 20;
+            MaxCustomerCount_OffLine = ConstData.AUTO_ADD_OFF_LINE_MAX_CUSTOMER_COUNT;
             // BottomUI checks this cap before adding each customer.
-            MaxCustomerCount_OnLine = 15;
-            BossAppearClickCount = 35;                //點擊客人次數達到後會觸發Boss戰
+            MaxCustomerCount_OnLine = ConstData.AUTO_ADD_ON_LINE_MAX_CUSTOMER_COUNT;
+            BossAppearClickCount = ConstData.BOSS_APPEAR_COUNT; //點擊客人次數達到後會觸發Boss戰
 
             // Must come after BossAppearClickCount is set; otherwise the remaining count would
             // start at 0.

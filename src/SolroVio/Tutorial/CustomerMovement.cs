@@ -178,7 +178,7 @@ namespace SolroVio.Tutorial
             var isEnd = false;
 
             // 移動
-            customer.RectTransform.localPosition = Vector3.MoveTowards(customer.RectTransform.localPosition, wanderTarget, 2.0f);
+            customer.RectTransform.localPosition = Vector3.MoveTowards(customer.RectTransform.localPosition, wanderTarget, ConstData.CUSTOMER_MOVE_SPEED);
             
             // 移動終了
             if( Vector3.Magnitude( target - customer.RectTransform.localPosition ) < 0.01f )

@@ -27,7 +27,7 @@ namespace SolroVio.Tutorial
             cartonPrefab.name = "Carton";
             cartonPrefab.transform.SetParent(Core.GetUI<ClickObjectUI>().CanvasRoot);
             cartonPrefab.SetActive(false);
-            Carton = new Carton(cartonPrefab, 10);
+            Carton = new Carton(cartonPrefab, ConstData.ON_CLICK_COUNT_CARTON);
             OnClickObjects.Add(Carton);
 
             GameObject shibaInuPrefab = Object.Instantiate(Resources.Load<GameObject>("Prefab/ShibaInu"));

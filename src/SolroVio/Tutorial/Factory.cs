@@ -539,7 +539,7 @@ namespace SolroVio.Tutorial
                     disableSkill = delegate ()
                     {
                         // The offline customer cap goes back to its base of 20.
-                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine = 20;
+                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine = ConstData.AUTO_ADD_OFF_LINE_MAX_CUSTOMER_COUNT;
                     };
                     break;
 
@@ -552,7 +552,7 @@ namespace SolroVio.Tutorial
                     disableSkill = delegate ()
                     {
                         // The button click count goes back to its base of 10.
-                        Core.GetUI<BottomUI>().ButtonClickCount = 10;
+                        Core.GetUI<BottomUI>().ButtonClickCount = ConstData.ADD_CUSTOMER_BUTTON_CLICK_COUNT;
                     };
                     break;
 
@@ -580,7 +580,7 @@ namespace SolroVio.Tutorial
                     disableSkill = delegate ()
                     {
                         // The boss click threshold goes back to its base of 35.
-                        Core.GetUI<ClickObjectUI>().BossAppearClickCount = 35;
+                        Core.GetUI<ClickObjectUI>().BossAppearClickCount = ConstData.BOSS_APPEAR_COUNT;
                         Core.GetUI<ClickObjectUI>().RefreshBossClickCount();
                     };
                     break;
@@ -606,7 +606,7 @@ namespace SolroVio.Tutorial
                     disableSkill = delegate ()
                     {
                         // The online customer cap goes back to its base of 15.
-                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OnLine = 15;
+                        Core.GetUI<ClickObjectUI>().MaxCustomerCount_OnLine = ConstData.AUTO_ADD_ON_LINE_MAX_CUSTOMER_COUNT;
                     };
                     break;
                 default:

@@ -95,9 +95,9 @@ namespace SolroVio.Tutorial
             {
                 TimeSpan timeSpan = DateTime.Now - MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime;
                 double totalSecond = Math.Abs(timeSpan.TotalSeconds);
-                int add_count = (int)Math.Floor(totalSecond / 300d);
+                int add_count = (int)Math.Floor(totalSecond / ConstData.LOTTERY_TICKET_TIME);
 
-                MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(300d);
+                MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(ConstData.LOTTERY_TICKET_TIME);
                 MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.AddCount(add_count + 1);
                 MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Save();
 
@@ -120,7 +120,7 @@ namespace SolroVio.Tutorial
 
         public void RefreshCompleteTime()
         {
-            MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(300d);
+            MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(ConstData.LOTTERY_TICKET_TIME);
             MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Save();
         }
 
