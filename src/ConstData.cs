@@ -54,9 +54,6 @@ public class ConstData
     public const float ADS_DURATION = 8f;           //廣告看板持續時間
     public const float ADS_NO_CLICK_DURATION = 20f; //廣告看板 20秒沒有被點擊 自動消失
     public const float KANBAN_DURATION = 15f;       //請客看板持續時間
-    /// <summary>
-    /// 0.25 is read with the comment's per-second wording; its use is not shown here.
-    /// </summary>
     public const float KANBAN_ADD_CUS_DURATION = 0.25f;    //招財看板一秒加幾隻客人
 
     public static float CHARACTER_FRAME_DISPLAY_TIME = 2f;                                              //顧客邊框(PK_UI)出現時間
