@@ -188,12 +188,12 @@ public class MainManager : GameSceneManager<MainManager>
     /// <param name="SetUIID">指定UI ID</param>
     public void OpenUI(UIState SetUIID)
     {
-        UIState tempID = SetUIID;
+        UIState targetUI = SetUIID;
 
         if (nowSelectUI == SetUIID) //如果使用者選的一樣的UI
         {
             //回主介面
-            tempID = UIState.eCharacterUI;
+            targetUI = UIState.eCharacterUI;
         }
 
         if (nowShowUI != null)
@@ -201,9 +201,9 @@ public class MainManager : GameSceneManager<MainManager>
             nowShowUI.Hide(false);
         }
         //暫時的 解決怪事件
-        clickObjectUI.SetActiveCanvasRoot(tempID == UIState.eCharacterUI);
+        clickObjectUI.SetActiveCanvasRoot(targetUI == UIState.eCharacterUI);
 
-        switch (tempID)
+        switch (targetUI)
         {
             // The character, animation and boss panels fade in without moving up; the PK panel
             // uses neither effect; the rest use both defaults.
@@ -245,7 +245,7 @@ public class MainManager : GameSceneManager<MainManager>
                 break;
         }
 
-        nowSelectUI = tempID; //記錄現正開啟UI再哪
+        nowSelectUI = targetUI; //記錄現正開啟UI再哪
 
         Core.GetSystem<CustomerSystem>().CheckTapButtonIsActive();
         Core.GetUI<AchievementUI>().CheckLoginTime(CheckLoginMode.Online);

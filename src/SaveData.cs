@@ -393,19 +393,19 @@ public class SaveSystem
                 playerData.SaveApologizeLevel();
                 return;
             }
-            var saitenlevel = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.ApologizeCount - apolopreset.time;
+            var carryOverCount = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.ApologizeCount - apolopreset.time;
             playerData.ApologizeCount = 0;
             playerData.ApologizeLevel += 1;
             apolopreset = Preset<ApologizePreset>.Find(apolopreset.ID + 1);
-            playerData.ApologizeCount += saitenlevel;
+            playerData.ApologizeCount += carryOverCount;
             playerData.SaveApologizeLevel();
 
             var levelUp = playerData.ApologizeLevel;
 
-            CharacterUI gm = Core.GetUI<CharacterUI>();
+            CharacterUI characterUI = Core.GetUI<CharacterUI>();
 
             // The level-up dialog is queued so it waits behind any dialog already showing.
-            gm?.EnqueueDialogue(() =>
+            characterUI?.EnqueueDialogue(() =>
             {
                 Singleton<AudioController>.Instance.PlayOneShot("SE06");
                 string levelupstr = string.Format(Preset<SystemPreset>.Find(9).text, levelUp.ToString());

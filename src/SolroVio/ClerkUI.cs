@@ -360,11 +360,11 @@ namespace SolroVio
                 int eventLevel = i + 1;
                 // Clerk 3, outfit 1, first button gives "Clerk3_1_1". Suffix 0 is the hire plot.
                 string scenarioLabel = string.Format("Clerk{0}_{1}_{2}", currentPreset.ID, clothIndex, eventLevel);
-                bool testExist = GameManager.GetInstance().CheckTalkScenarioLabel(scenarioLabel);
+                bool labelExists = GameManager.GetInstance().CheckTalkScenarioLabel(scenarioLabel);
 
                 // Buttons with no matching scenario label are hidden.
-                buttonLoveEvents[i].gameObject.SetActive(testExist);        //檢查該劇本是否存在
-                if (!testExist) continue;
+                buttonLoveEvents[i].gameObject.SetActive(labelExists);        //檢查該劇本是否存在
+                if (!labelExists) continue;
 
                 //好感度不足
                 if (i >= data.LoveLevels[clothIndex])
@@ -421,9 +421,9 @@ namespace SolroVio
         {
             // Cycles through outfits; with 2 images, 0 becomes 1 and then 0 again.
             clerkClothState[currentSelectionIndex] = (clerkClothState[currentSelectionIndex] + 1) % currentPreset.imagePathes.Length;
-            int now = clerkClothState[currentSelectionIndex];
+            int clothIndex = clerkClothState[currentSelectionIndex];
 
-            string path = "TalkScenario/Texture/Character/Clerk/" + currentPreset.imagePathes[now];
+            string path = "TalkScenario/Texture/Character/Clerk/" + currentPreset.imagePathes[clothIndex];
             clerkImage.sprite = Resources.Load<Sprite>(path);
         }
         #endregion

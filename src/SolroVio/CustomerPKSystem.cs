@@ -53,7 +53,7 @@ namespace SolroVio
             MonoInstance<MainManager>.GetInstance().observerEvent.BossTalkBefore.Register(BossTalkBefore);
 
             MonoInstance<MainManager>.GetInstance().observerEvent.BossHpPK.Register(SelectTouch);
-            MonoInstance<MainManager>.GetInstance().observerEvent.BossIntPK.Register(SelectGame2);
+            MonoInstance<MainManager>.GetInstance().observerEvent.BossIntPK.Register(SelectTouchPlus);
             MonoInstance<MainManager>.GetInstance().observerEvent.BossApologizePK.Register(SelectApologize);
 
             MonoInstance<MainManager>.GetInstance().observerEvent.BossTalkAfter.Register(BossTalkAfter);
@@ -68,7 +68,7 @@ namespace SolroVio
             MonoInstance<MainManager>.GetInstance().observerEvent.BossTalkBefore.Remove(BossTalkBefore);
             
             MonoInstance<MainManager>.GetInstance().observerEvent.BossHpPK.Remove(SelectTouch);
-            MonoInstance<MainManager>.GetInstance().observerEvent.BossIntPK.Remove(SelectGame2);
+            MonoInstance<MainManager>.GetInstance().observerEvent.BossIntPK.Remove(SelectTouchPlus);
             MonoInstance<MainManager>.GetInstance().observerEvent.BossApologizePK.Remove(SelectApologize);
             
             MonoInstance<MainManager>.GetInstance().observerEvent.BossTalkAfter.Remove(BossTalkAfter);
@@ -139,7 +139,7 @@ namespace SolroVio
             game = new TouchGame(bossID);
         }
 
-        public void SelectGame2()
+        public void SelectTouchPlus()
         {
             enable = true;
             state = PKState.PKing;

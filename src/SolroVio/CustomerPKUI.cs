@@ -32,7 +32,7 @@ namespace SolroVio
         /// Index of the last pool slot used. ShowAttack advances it before use, so the first hit
         /// after start plays in slot 1, not slot 0.
         /// </summary>
-        private int attackFlag;
+        private int attackIndex;
 
         /// <summary>
         /// 隨機暫停點 提示
@@ -149,10 +149,10 @@ namespace SolroVio
             Transform hpAttackPoint = hpGroup.transform.Find("AttackObject");
             // The Attack prefab must have an Animator with an "Attack" state, because ShowAttack
             // plays it by name.
-            GameObject obj = Resources.Load("Prefab/Attack") as GameObject;
+            GameObject attackPrefab = Resources.Load("Prefab/Attack") as GameObject;
             for (int i = 0; i < ATTACK_EFFECT_COUNT; i++)
             {
-                attackArray[i] = GameObject.Instantiate(obj, hpAttackPoint);
+                attackArray[i] = GameObject.Instantiate(attackPrefab, hpAttackPoint);
                 attackArray[i].transform.localPosition = Vector3.zero;
                 attackArray[i].SetActive(false);
             }
@@ -222,17 +222,17 @@ namespace SolroVio
         /// </summary>
         public void ShowAttack(Vector2 screenPos)
         {
-            attackFlag++;
-            // Wraps the ring of 8 slots: with attackFlag at 7 it becomes 8, which resets to 0.
-            if (attackFlag >= ATTACK_EFFECT_COUNT)
+            attackIndex++;
+            // Wraps the ring of 8 slots: with attackIndex at 7 it becomes 8, which resets to 0.
+            if (attackIndex >= ATTACK_EFFECT_COUNT)
             {
-                attackFlag = 0;
+                attackIndex = 0;
             }
 
-            attackArray[attackFlag].transform.localPosition = screenPos;
-            attackArray[attackFlag].SetActive(true);
+            attackArray[attackIndex].transform.localPosition = screenPos;
+            attackArray[attackIndex].SetActive(true);
             // Restarts the clip from time 0 even when the reused slot was still playing.
-            attackArray[attackFlag].GetComponent<Animator>().Play("Attack", 0, 0f);
+            attackArray[attackIndex].GetComponent<Animator>().Play("Attack", 0, 0f);
         }
 
         /// <summary>

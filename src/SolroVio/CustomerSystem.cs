@@ -254,8 +254,8 @@ namespace SolroVio
             // with no preset.
             for (int i = 1; i <= Preset<BossCustomersPreset>.Length; i++)
             {
-                int nextLevel = Preset<BossCustomersPreset>.Find(i).level;
-                if (nextLevel <= currentPlayerLevel)
+                int bossLevel = Preset<BossCustomersPreset>.Find(i).level;
+                if (bossLevel <= currentPlayerLevel)
                 {
                     if (CheckBossInDecorationAvailable(i))
                     {
@@ -327,8 +327,8 @@ namespace SolroVio
             }
 
             // The button is on only while the customer count is below the online maximum.
-            bool getIsActive = GetCurrentCustomerCount() < Core.GetUI<ClickObjectUI>().MaxCustomerCount_OnLine;
-            Core.GetUI<BottomUI>().SetActiveAddCustomerButton(getIsActive);
+            bool isActive = GetCurrentCustomerCount() < Core.GetUI<ClickObjectUI>().MaxCustomerCount_OnLine;
+            Core.GetUI<BottomUI>().SetActiveAddCustomerButton(isActive);
         }
     }
 }

@@ -201,8 +201,8 @@ namespace SolroVio
         private void ChangeCurrentState()
         {
             // Preset ids are one-based, so index 0 shows preset 1.
-            int index = currentSelectionIndex + 1;
-            currentPreset = Preset<LayoutPreset>.Find(index);
+            int decorationId = currentSelectionIndex + 1;
+            currentPreset = Preset<LayoutPreset>.Find(decorationId);
 
             // 藍圖已購入
             bool bought = MonoInstance<GameManager>.GetInstance().SaveSystem.DecorationData[currentSelectionIndex].IsHas;
@@ -240,7 +240,7 @@ namespace SolroVio
                 // Owned decorations show preset text 26 on the button instead of a price.
                 price.text = Preset<SystemPreset>.Find(26).text;
                 // The apply button is hidden when this decoration is already the one in use.
-                bool sameId = (MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.NowDecorationID == index);
+                bool sameId = (MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.NowDecorationID == decorationId);
                 buttonApply.gameObject.SetActive(!sameId);
             }
             else

@@ -442,8 +442,8 @@ namespace SolroVio {
         }
 
         public void SetUtageAudioMute() {
-            float mute = SaveSystem.BgmMute ? 0 : 1;
-            advEngine.SoundManager.BgmVolume = mute;
+            float volume = SaveSystem.BgmMute ? 0 : 1;
+            advEngine.SoundManager.BgmVolume = volume;
         }
         #endregion
 
@@ -489,7 +489,7 @@ namespace SolroVio {
                 return;
             }
 
-            var text = ShowAdmobTip(selectType);
+            var text = GetAdmobTipText(selectType);
             switch (selectType) {
                 case AdmobManager.RewardType.ClickCusAdd:
                     OpenDialog2Button(text, () => {
@@ -512,7 +512,7 @@ namespace SolroVio {
             }
         }
 
-        private string ShowAdmobTip(AdmobManager.RewardType selectType) {
+        private string GetAdmobTipText(AdmobManager.RewardType selectType) {
             var text = string.Empty;
 
             switch (selectType) {

@@ -57,15 +57,15 @@ namespace SolroVio
         {
             int min, sec;
             // When the timer is overdue, this grants the expired period plus every further whole
-            // 300-second period. For example, 700 s late gives num = 2 and adds 3 tickets; the
+            // 300-second period. For example, 700 s late gives addCount = 2 and adds 3 tickets; the
             // timer restarts from now, so the leftover 100 s is dropped.
             if (DateTime.Now > MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime)
             {
-                TimeSpan dy = DateTime.Now - MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime;
-                double s = Math.Abs(dy.TotalSeconds);
-                int num = (int)Math.Floor(s / ConstData.LOTTERY_TICKET_TIME);
+                TimeSpan timeSpan = DateTime.Now - MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime;
+                double totalSecond = Math.Abs(timeSpan.TotalSeconds);
+                int addCount = (int)Math.Floor(totalSecond / ConstData.LOTTERY_TICKET_TIME);
                 MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime = DateTime.Now.AddSeconds(ConstData.LOTTERY_TICKET_TIME);
-                MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.AddCount(num + 1);
+                MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.AddCount(addCount + 1);
                 MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.Save();
                 Core.GetUI<TopUI>().UpdateTicketDisplay();
                 RefreshCompleteTime();
@@ -77,9 +77,9 @@ namespace SolroVio
             {
                 // Minutes and Seconds are span components, so a remaining 300 s displays as 05 :
                 // 00.
-                TimeSpan dy = MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime - DateTime.Now;
-                min = dy.Minutes;
-                sec = dy.Seconds;
+                TimeSpan timeSpan = MonoInstance<GameManager>.GetInstance().SaveSystem.LotteryData.CompleteTime - DateTime.Now;
+                min = timeSpan.Minutes;
+                sec = timeSpan.Seconds;
             }
             
             string outText = string.Format("Next : {0} : {1}", min.ToString("00"), sec.ToString("00"));
@@ -117,21 +117,21 @@ namespace SolroVio
             buttonRectTrans.DOScale(new Vector3(1.8f, 1.8f), 0.2f).OnComplete(() =>
             {
                 RewardType reward = RewardType.Null;
-                int outValue = 0;
+                int previousSum = 0;
                 int sum = 0;
-                // Walks the cumulative weights and picks the entry whose range (outValue, sum]
+                // Walks the cumulative weights and picks the entry whose range (previousSum, sum]
                 // holds chance. With weights 50, 30, 20 and chance 65, i = 0 gives sum 50 (a
                 // miss), then i = 1 gives sum 80 and picks (RewardType)2. If chance is above the
                 // weight total, reward stays RewardType.Null.
                 for (int i = 0; i < ConstData.LOTTERY_REWARD_CHANCE.Length; ++i)
                 {
                     sum += ConstData.LOTTERY_REWARD_CHANCE[i];
-                    if (chance > outValue && chance <= sum)
+                    if (chance > previousSum && chance <= sum)
                     {
                         reward = (RewardType)(i + 1);
                         break;
                     }
-                    outValue = sum;
+                    previousSum = sum;
                 }
                 // The ticket sprite is kept so the shrink callback can put it back after the
                 // reward image has been shown.

@@ -94,15 +94,15 @@ namespace SolroVio
             {
                 // A toggle that is on means the audio plays, so its value is inverted into a mute
                 // flag.
-                bool outValue = !value;
+                bool mute = !value;
                 Singleton<AudioController>.Instance.PlayOneShot("SE12");
-                Singleton<AudioController>.Instance.MuteBGM(outValue);
+                Singleton<AudioController>.Instance.MuteBGM(mute);
             });
             soundMute.onValueChanged.AddListener((value) =>
             {
-                bool outValue = !value;
+                bool mute = !value;
                 Singleton<AudioController>.Instance.PlayOneShot("SE12");
-                Singleton<AudioController>.Instance.MuteSound(outValue);
+                Singleton<AudioController>.Instance.MuteSound(mute);
             });
             comment.onClick.AddListener(() =>
             {

@@ -24,8 +24,8 @@ namespace SolroVio
 
         private float cartonDuration;
         private float shibaInuDuration;
-        private float adsInuTime;
-        private float adsNoClickInuTime;
+        private float adsDuration;
+        private float adsNoClickDuration;
 
         private float kanbanTime;
         private float kanbanAddCusTime;
@@ -332,9 +332,9 @@ namespace SolroVio
 
                     // The offer is hidden if not taken within 20 s; taking it moves to
                     // ShowAndActive.
-                    adsNoClickInuTime -= Time.deltaTime;
+                    adsNoClickDuration -= Time.deltaTime;
 
-                    if (adsNoClickInuTime < 0.0f)
+                    if (adsNoClickDuration < 0.0f)
                     {
                         HideAds();
                     }
@@ -348,15 +348,15 @@ namespace SolroVio
                         return;
                     }
 
-                    adsInuTime -= Time.deltaTime;
+                    adsDuration -= Time.deltaTime;
 
-                    if (adsInuTime < 0.0f)
+                    if (adsDuration < 0.0f)
                     {
                         HideAds();
                     }
                     else
                     {
-                        Core.GetUI<TopUI>().UpdateAdsTimeText(adsInuTime);
+                        Core.GetUI<TopUI>().UpdateAdsTimeText(adsDuration);
                     }
 
                     break;
@@ -389,7 +389,7 @@ namespace SolroVio
         {
             MonoInstance<MainManager>.GetInstance().observerEvent.ShowAds.Notify();
 
-            adsNoClickInuTime = ConstData.ADS_NO_CLICK_DURATION;
+            adsNoClickDuration = ConstData.ADS_NO_CLICK_DURATION;
             adsState = AdsState.Show;
         }
 
@@ -399,7 +399,7 @@ namespace SolroVio
         /// </summary>
         private void AdsCusAddStartEvent()
         {
-            adsInuTime = ConstData.ADS_DURATION;
+            adsDuration = ConstData.ADS_DURATION;
             adsState = AdsState.ShowAndActive;
 
             SetKanbanDuration(ConstData.ADS_DURATION);

@@ -101,9 +101,9 @@ namespace SolroVio
             if (UpdateLoveData(ref exp, ref level))
             {
                 level = Mathf.Clamp(level, 0, ConstData.CLERK_LOVE_EXP_TYPE.Length - 1);
-                var exp2 = level == 0 ? 0 : ConstData.CLERK_LOVE_EXP_TYPE[level - 1];
-                var exp3 = ConstData.CLERK_LOVE_EXP_TYPE[level];
-                var valueRet = (float)(exp - exp2) / (float)(exp3 - exp2);
+                var levelStartExp = level == 0 ? 0 : ConstData.CLERK_LOVE_EXP_TYPE[level - 1];
+                var levelEndExp = ConstData.CLERK_LOVE_EXP_TYPE[level];
+                var valueRet = (float)(exp - levelStartExp) / (float)(levelEndExp - levelStartExp);
                 // Equal thresholds (the last two entries are both 1000) give 0/0, which is mapped
                 // to 100.
                 valueRet = float.IsNaN(valueRet) ? 100f : valueRet;
@@ -122,9 +122,9 @@ namespace SolroVio
             {
                 return false;
             }
-            int num = ConstData.CLERK_LOVE_EXP_TYPE.Length - 1;
-            exp = Mathf.Clamp(exp, 0, ConstData.CLERK_LOVE_EXP_TYPE[num]);
-            for (int i = num; i >= 0; i--)
+            int lastIndex = ConstData.CLERK_LOVE_EXP_TYPE.Length - 1;
+            exp = Mathf.Clamp(exp, 0, ConstData.CLERK_LOVE_EXP_TYPE[lastIndex]);
+            for (int i = lastIndex; i >= 0; i--)
             {
                 if (exp >= ConstData.CLERK_LOVE_EXP_TYPE[i])
                 {

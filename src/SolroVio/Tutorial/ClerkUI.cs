@@ -378,11 +378,11 @@ namespace SolroVio.Tutorial
                 // Example: clerk ID 3, outfit 1, first button gives "Clerk3_1_1". Events are
                 // numbered from 1 because suffix 0 is the hire plot used by LoadFirstHiredPlot.
                 string scenarioLabel = string.Format("Clerk{0}_{1}_{2}", currentPreset.ID, clothIndex, eventLevel);
-                bool testExist = GameManager.GetInstance().CheckTalkScenarioLabel(scenarioLabel);
+                bool labelExists = GameManager.GetInstance().CheckTalkScenarioLabel(scenarioLabel);
 
                 // Buttons with no matching scenario label are hidden.
-                buttonLoveEvents[i].gameObject.SetActive(testExist);        //檢查該劇本是否存在
-                if (!testExist) continue;
+                buttonLoveEvents[i].gameObject.SetActive(labelExists);        //檢查該劇本是否存在
+                if (!labelExists) continue;
 
                 //好感度不足
                 if (i >= data.LoveLevels[clothIndex])
@@ -454,9 +454,9 @@ namespace SolroVio.Tutorial
             // is not called here; both callers call ChangeCurrentState right after, and that call
             // does.
             clerkClothState[currentSelectionIndex] = (clerkClothState[currentSelectionIndex] + 1) % currentPreset.imagePathes.Length;
-            int now = clerkClothState[currentSelectionIndex];
+            int clothIndex = clerkClothState[currentSelectionIndex];
 
-            string path = "TalkScenario/Texture/Character/Clerk/" + currentPreset.imagePathes[now];
+            string path = "TalkScenario/Texture/Character/Clerk/" + currentPreset.imagePathes[clothIndex];
             clerkImage.sprite = Resources.Load<Sprite>(path);
         }
         #endregion

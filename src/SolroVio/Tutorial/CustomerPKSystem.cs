@@ -54,7 +54,7 @@ namespace SolroVio.Tutorial
 
             // 各ゲームの開始
             MonoInstance<TutorialManager>.GetInstance().observerEvent.BossHpPK.Register( SelectTouch );
-            MonoInstance<TutorialManager>.GetInstance().observerEvent.BossIntPK.Register( SelectGame2 );
+            MonoInstance<TutorialManager>.GetInstance().observerEvent.BossIntPK.Register( SelectTouchPlus );
             MonoInstance<TutorialManager>.GetInstance().observerEvent.BossApologizePK.Register( SelectApologize );
 
             MonoInstance<TutorialManager>.GetInstance().observerEvent.BossTalkAfter.Register( BossTalkAfter );
@@ -130,7 +130,7 @@ namespace SolroVio.Tutorial
             game = new TouchGame( bossID );
         }
 
-        public void SelectGame2()
+        public void SelectTouchPlus()
         {
             enable = true;
             state = PKState.PKing;

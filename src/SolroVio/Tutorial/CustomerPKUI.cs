@@ -15,7 +15,7 @@ namespace SolroVio.Tutorial
         /// </summary>
         private const int ATTACK_EFFECT_COUNT = 8;
         private Color ALPHA_COLOR = new Color(1f, 1f, 1f, 0f);
-        private int attackFlag;
+        private int attackIndex;
         private GameObject[] attackArray = new GameObject[ATTACK_EFFECT_COUNT];
         private const int RANDOM_POINT_COUNT = 1;
         List<GameObject> pointList = new List<GameObject>();
@@ -122,15 +122,15 @@ namespace SolroVio.Tutorial
         {
             // The index advances before use, so the first hit uses slot 1 and slot 0 is reused
             // after slot 7, overwriting the oldest effect.
-            attackFlag++;
-            if (attackFlag >= ATTACK_EFFECT_COUNT)
+            attackIndex++;
+            if (attackIndex >= ATTACK_EFFECT_COUNT)
             {
-                attackFlag = 0;
+                attackIndex = 0;
             }
-            attackArray[attackFlag].transform.localPosition = screenPos;
-            attackArray[attackFlag].SetActive(true);
+            attackArray[attackIndex].transform.localPosition = screenPos;
+            attackArray[attackIndex].SetActive(true);
             // Restarts the clip from time 0 so a reused effect replays from the start.
-            attackArray[attackFlag].GetComponent<Animator>().Play("Attack", 0, 0f);
+            attackArray[attackIndex].GetComponent<Animator>().Play("Attack", 0, 0f);
         }
         public void BossIntPKEvent()
         {

@@ -23,18 +23,18 @@ namespace SolroVio.Tutorial
 
             // Carton and dog are created once, hidden, and kept in OnClickObjects, so they are
             // sorted and updated with the customers.
-            GameObject cartonPrefab = Object.Instantiate(Resources.Load<GameObject>("Prefab/Carton"));
-            cartonPrefab.name = "Carton";
-            cartonPrefab.transform.SetParent(Core.GetUI<ClickObjectUI>().CanvasRoot);
-            cartonPrefab.SetActive(false);
-            Carton = new Carton(cartonPrefab, ConstData.ON_CLICK_COUNT_CARTON);
+            GameObject carton = Object.Instantiate(Resources.Load<GameObject>("Prefab/Carton"));
+            carton.name = "Carton";
+            carton.transform.SetParent(Core.GetUI<ClickObjectUI>().CanvasRoot);
+            carton.SetActive(false);
+            Carton = new Carton(carton, ConstData.ON_CLICK_COUNT_CARTON);
             OnClickObjects.Add(Carton);
 
-            GameObject shibaInuPrefab = Object.Instantiate(Resources.Load<GameObject>("Prefab/ShibaInu"));
-            shibaInuPrefab.name = "ShibaInu";
-            shibaInuPrefab.transform.SetParent(Core.GetUI<ClickObjectUI>().CanvasRoot);
-            shibaInuPrefab.SetActive(false);
-            ShibaInu = new ShibaInu(shibaInuPrefab, 1);
+            GameObject shibaInu = Object.Instantiate(Resources.Load<GameObject>("Prefab/ShibaInu"));
+            shibaInu.name = "ShibaInu";
+            shibaInu.transform.SetParent(Core.GetUI<ClickObjectUI>().CanvasRoot);
+            shibaInu.SetActive(false);
+            ShibaInu = new ShibaInu(shibaInu, 1);
             OnClickObjects.Add(ShibaInu);
 
             AllPresets = Preset<CustomerPreset>.GetAll();
@@ -243,8 +243,8 @@ namespace SolroVio.Tutorial
             for (int i = 0; i < BossCurrentPresets.Count; i++)
             {
                 // Defeat data is indexed from zero, so boss ID 3 reads entry 2.
-                int id = BossCurrentPresets[i] - 1;
-                if (!MonoInstance<GameManager>.GetInstance().SaveSystem.DefeatCountData[id].IsBlacklist)
+                int bossIndex = BossCurrentPresets[i] - 1;
+                if (!MonoInstance<GameManager>.GetInstance().SaveSystem.DefeatCountData[bossIndex].IsBlacklist)
                 {
                     notBlackBossIds.Add(BossCurrentPresets[i]);
                 }

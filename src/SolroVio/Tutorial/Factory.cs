@@ -219,8 +219,8 @@ namespace SolroVio.Tutorial
 
             // ClickCountData[1] : ClickCountData ID
             int clickID = 0;
-            string strcd1 = datas[0].Trim();
-            if (!int.TryParse(strcd1, out clickID))
+            string clickIDText = datas[0].Trim();
+            if (!int.TryParse(clickIDText, out clickID))
             {
                 // A part that does not parse is treated as met, not as failed.
                 return true;
@@ -228,16 +228,16 @@ namespace SolroVio.Tutorial
 
             // ClickCountData[2] : ClickCount
             int clickCount = 0;
-            string strcd2 = datas[1].Trim();
-            if (!int.TryParse(strcd2, out clickCount))
+            string clickCountText = datas[1].Trim();
+            if (!int.TryParse(clickCountText, out clickCount))
             {
                 return true;
             }
 
             // 把目前處理中的id從 1 繼續看做 0
-            int newCalCid = clickID - 1;
+            int clickIndex = clickID - 1;
 
-            ClickCountData clickData = MonoInstance<GameManager>.GetInstance().SaveSystem.ClickCountData[newCalCid];
+            ClickCountData clickData = MonoInstance<GameManager>.GetInstance().SaveSystem.ClickCountData[clickIndex];
             return clickData.ClickCount >= clickCount;
         }
 

@@ -245,10 +245,10 @@ namespace SolroVio.Tutorial
                     //開場ui動畫跟殺無差別攻擊
                     Timing.RunCoroutine(_TutorialProcess_Level_2_2());
                     //還原
-                    Transform uerUI = uiCanvasControl.transform.Find("TopUI");
+                    Transform topUITransform = uiCanvasControl.transform.Find("TopUI");
                     // Same reparenting as the Level_2_1 branch, applied when resuming directly at
                     // the second duel.
-                    uerUI.SetParent(GameObject.Find("UserCanvas/RootUI/MaskUI").transform);
+                    topUITransform.SetParent(GameObject.Find("UserCanvas/RootUI/MaskUI").transform);
                     break;
                 case TutorialState.Level_3:
                     // Days 3 and 4 resume straight into their coroutines with no reset of player
@@ -298,10 +298,10 @@ namespace SolroVio.Tutorial
         /// </summary>
         public void OpenUI(UIState SetUIID)
         {
-            UIState IID = SetUIID;
+            UIState targetUI = SetUIID;
             if (nowSelectUI == SetUIID)
             {
-                IID = UIState.eCharacterUI;
+                targetUI = UIState.eCharacterUI;
             }
 
             // Skipped on the first call, when no panel has been shown yet.
@@ -310,9 +310,9 @@ namespace SolroVio.Tutorial
                 nowShowUI.Hide(false);
             }
 
-            clickObjectUI.SetActiveCanvasRoot(IID == UIState.eCharacterUI); //只有在看角色UI的時候可以點桌子跟貓貓
+            clickObjectUI.SetActiveCanvasRoot(targetUI == UIState.eCharacterUI); //只有在看角色UI的時候可以點桌子跟貓貓
 
-            switch (IID)
+            switch (targetUI)
             {
                 case UIState.eCharacterUI:
                     ShowUI(characterUI, true, false);
@@ -339,7 +339,7 @@ namespace SolroVio.Tutorial
                     break;
             }
 
-            nowSelectUI = IID;
+            nowSelectUI = targetUI;
             // Runs after every switch, including toggles, so CustomerSystem sees the new
             // nowSelectUI when it checks its tap button.
             Core.GetSystem<CustomerSystem>().CheckTapButtonIsActive();
