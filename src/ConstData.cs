@@ -49,7 +49,7 @@ public class ConstData
     public static readonly Vector2 AUTO_ADD_ADS_RANDOM_CYCLE_TIME = new Vector2(50, 90);                //廣告看板隨機增加的時間
     public static readonly Vector2 AUTO_ADD_CARTON_RANDOM_CYCLE_TIME = new Vector2(40, 120);            //紙箱隨機增加的時間
 
-    public const float CARTION_DURATION = 10f;      //紙箱持續時間
+    public const float CARTON_DURATION = 10f;      //紙箱持續時間
     public const float SHIBAINU_DURATION = 20f;     //柴犬持續時間
     public const float ADS_DURATION = 8f;           //廣告看板持續時間
     public const float ADS_NO_CLICK_DURATION = 20f; //廣告看板 20秒沒有被點擊 自動消失

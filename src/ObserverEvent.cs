@@ -26,7 +26,7 @@ public class ObserverEvent
 
     public readonly ActionObserver ClickShibaInu = new ActionObserver();
 
-    public readonly ActionObserver ChanegeDecoration = new ActionObserver();
+    public readonly ActionObserver ChangeDecoration = new ActionObserver();
     public readonly ActionObserver PurchaseDecoration = new ActionObserver();
 
     public readonly ActionObserver ChangeClerk = new ActionObserver();

@@ -60,16 +60,16 @@ namespace SolroVio
             // This runs on every visible frame while the state is End, not only once.
             if (catAnim.GetCurrentAnimatorStateInfo(0).IsName("End"))
             {
-                var custmerSystem = Core.GetSystem<CustomerSystem>();
+                var customerSystem = Core.GetSystem<CustomerSystem>();
 
                 // The scene is filled toward the offline maximum, at most 5 customers per run, and
                 // a negative gap becomes 0. Max 8 with 1 present gives 7, clamped to 5.
-                int count = Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine - custmerSystem.GetCurrentCustomerCount();
+                int count = Core.GetUI<ClickObjectUI>().MaxCustomerCount_OffLine - customerSystem.GetCurrentCustomerCount();
                 count = Mathf.Clamp(count, 0, ConstData.CARTON_OPEN_CUSTOMER_COUNT);
 
                 for (int i = 0; i < count; i++)
                 {
-                    custmerSystem.AddRandomIDCustomer();
+                    customerSystem.AddRandomIDCustomer();
                 }
 
                 // Menu clicks are restored, the view moves to the character screen, and the click

@@ -33,7 +33,7 @@ namespace SolroVio {
             kanbanCanvasGroup = kanbanEffectUI.GetComponent<CanvasGroup>();
 
             var id = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.NowDecorationID;
-            SetDectorationSprite(id);
+            SetDecorationSprite(id);
 
             // Both the ad customer bonus and the signboard events drive the same effect.
             onKanbanEffectStart = () => {
@@ -60,20 +60,20 @@ namespace SolroVio {
         /// 設定背景圖案
         /// </summary>
         /// <param name="sprite"></param>
-        public void SetDectorationSprite(Sprite sprite) {
+        public void SetDecorationSprite(Sprite sprite) {
             // A null or destroyed sprite is ignored, so the current image stays.
             if (!sprite) return;
             currentDecoration.sprite = sprite;
         }
 
-        public void SetDectorationSprite(int id) {
+        public void SetDecorationSprite(int id) {
             var layout = Preset<LayoutPreset>.Find(id);
             // An unknown layout id leaves the current decoration unchanged.
             if (layout == null) {
                 return;
             }
             var sprite = MonoInstance<MainManager>.GetInstance().Factory.GetDecorationSprite(layout.path);
-            SetDectorationSprite(sprite);
+            SetDecorationSprite(sprite);
         }
 
         public void SetKanbanEffectUI(bool active) {

@@ -117,7 +117,7 @@ namespace SolroVio
             // every general line.
             List<string> talks = new List<string>();
             List<AudioClip> clips = new List<AudioClip>();
-            List<Sprite> sprits = new List<Sprite>();
+            List<Sprite> sprites = new List<Sprite>();
 
             int timeIndex = GetTimeIndex();
 
@@ -125,20 +125,20 @@ namespace SolroVio
             string timeText = timeIndex != -1 ? clerk.TimeTalks[clothIndex][timeIndex] : "阿~~~現在到底是幾點啊~~~~~";
             talks.Add(timeText);
             clips.Add(timeIndex != -1 ? clerk.TimeTalkVoices[clothIndex][timeIndex] : null);
-            sprits.Add(timeIndex != -1 ? clerk.TimeTalkSprites[clothIndex][timeIndex] : clerkImage.sprite);
+            sprites.Add(timeIndex != -1 ? clerk.TimeTalkSprites[clothIndex][timeIndex] : clerkImage.sprite);
 
             // 一般台詞資料庫加入
             for (int i = 0; i < clerk.Talks[clothIndex].Length; i++)
             {
                 talks.Add(clerk.Talks[clothIndex][i]);
                 clips.Add(clerk.TalkVoices[clothIndex][i]);
-                sprits.Add(clerk.TalkSprites[clothIndex][i]);
+                sprites.Add(clerk.TalkSprites[clothIndex][i]);
             }
 
             // 指定這次所使用的台詞
             int changeIndex = Tools.GetRandom(0, talks.Count);
 
-            sprite = sprits[changeIndex];
+            sprite = sprites[changeIndex];
             clip = clips[changeIndex];
 
             return talks[changeIndex];

@@ -4,7 +4,7 @@
  * index, while preset ids and the saved NowDecorationID are one-based, and DecorationData uses the
  * zero-based index. ChangeCurrentState redraws the preview and rewires the apply button and lock
  * mask for the selection. Buying and applying go through the PurchaseDecoration and
- * ChanegeDecoration events, whose handlers are registered in Initialize. Both save player data and
+ * ChangeDecoration events, whose handlers are registered in Initialize. Both save player data and
  * then redraw.
  */
 using DG.Tweening;
@@ -85,7 +85,7 @@ namespace SolroVio
             });
 
             // 註冊事件
-            mainManager.observerEvent.ChanegeDecoration.Register(() =>
+            mainManager.observerEvent.ChangeDecoration.Register(() =>
             {
                 // The switch runs inside the loading action; the 1f is passed to LoadingAction as
                 // given.
@@ -98,7 +98,7 @@ namespace SolroVio
                         MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.Save();
                         // The background and both customer preset lists are refreshed after the
                         // save, because they change with the applied decoration.
-                        Core.GetSystem<BGCanvasSystem>().SetDectorationSprite(changeId);
+                        Core.GetSystem<BGCanvasSystem>().SetDecorationSprite(changeId);
                         Core.GetSystem<CustomerSystem>().UpdateCustomerPresets();
                         Core.GetSystem<CustomerSystem>().UpdateBossCustomerPresets();
                         // 更新所有顯示內容
@@ -163,7 +163,7 @@ namespace SolroVio
                                     Singleton<AudioController>.Instance.PlayOneShot("SE12");
                                     // Applying reuses the same event as the owned-item button, so
                                     // both paths save and switch in one place.
-                                    mainManager.observerEvent.ChanegeDecoration.Notify();
+                                    mainManager.observerEvent.ChangeDecoration.Notify();
                                 },
                                 () => { Singleton<AudioController>.Instance.PlayOneShot("SE12"); }
                             );
@@ -232,7 +232,7 @@ namespace SolroVio
                         .OpenDialog2Button
                     (
                         Preset<SystemPreset>.Find(7).text,
-                        () => { Singleton<AudioController>.Instance.PlayOneShot("SE12"); mainManager.observerEvent.ChanegeDecoration.Notify(); },
+                        () => { Singleton<AudioController>.Instance.PlayOneShot("SE12"); mainManager.observerEvent.ChangeDecoration.Notify(); },
                         () => { Singleton<AudioController>.Instance.PlayOneShot("SE12"); }
                     );
                 });

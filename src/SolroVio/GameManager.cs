@@ -323,8 +323,8 @@ namespace SolroVio {
         private void DeleteLayerChildGameObject() {
             var trans = advEngine.GraphicManager.transform;
             for (int i = 0; i < trans.childCount; i++) {
-                var layerTans = trans.GetChild(i);
-                RemoveAllChildGameObject(layerTans);
+                var layerTrans = trans.GetChild(i);
+                RemoveAllChildGameObject(layerTrans);
             }
         }
 
@@ -543,7 +543,7 @@ namespace SolroVio {
             var boss = string.Format("{0}{1}", "JSON/", bossJsonFileName);
             var clerk = string.Format("{0}{1}", "JSON/", clerkJsonFileName);
             var apologize = string.Format("{0}{1}", "JSON/", apologizeJsonFileName);
-            var eloquece = string.Format("{0}{1}", "JSON/", eloquenceJsonFileName);
+            var eloquence = string.Format("{0}{1}", "JSON/", eloquenceJsonFileName);
             var hp = string.Format("{0}{1}", "JSON/", hpJsonFileName);
             var layout = string.Format("{0}{1}", "JSON/", layoutJsonFileName);
             var level = string.Format("{0}{1}", "JSON/", levelJsonFileName);
@@ -561,7 +561,7 @@ namespace SolroVio {
             Preset<BossCustomersPreset>.Load(boss);
             Preset<ClerkPreset>.Load(clerk);
             Preset<ApologizePreset>.Load(apologize);
-            Preset<EloquencePreset>.Load(eloquece);
+            Preset<EloquencePreset>.Load(eloquence);
             Preset<HPPreset>.Load(hp);
             Preset<LayoutPreset>.Load(layout);
             Preset<LevelPreset>.Load(level);

@@ -77,7 +77,7 @@ namespace SolroVio
 
             // Syncs the toggles before their listeners are added, so setting isOn here neither
             // plays the click sound nor applies mute a second time.
-            LoadAuidoOptionData();
+            LoadAudioOptionData();
 
             totalLength = Preset<CooperationPreset>.Length + 1;
             presets = Preset<CooperationPreset>.GetAll();
@@ -224,7 +224,7 @@ namespace SolroVio
             TurnPage();
         }
 
-        public void LoadAuidoOptionData()
+        public void LoadAudioOptionData()
         {
             Singleton<AudioController>.Instance.MuteBGM(MonoInstance<GameManager>.GetInstance().SaveSystem.BgmMute);
             Singleton<AudioController>.Instance.MuteSound(MonoInstance<GameManager>.GetInstance().SaveSystem.SoundMute);

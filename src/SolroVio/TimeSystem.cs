@@ -262,7 +262,7 @@ namespace SolroVio
 
         public void SetCartonDuration()
         {
-            cartonDuration = ConstData.CARTION_DURATION;
+            cartonDuration = ConstData.CARTON_DURATION;
         }
 
         public void SetShibaInuDuration()
@@ -272,7 +272,7 @@ namespace SolroVio
 
 
         // オフラインの時間経過してるかをチェク。その後、オフラインで回収できるお客の数を計算で求める。
-        private int CalculateOffLineCustomerAccumalation()
+        private int CalculateOffLineCustomerAccumulation()
         {
             CustomerSystem customerSystem = Core.GetSystem<CustomerSystem>();
 
@@ -299,7 +299,7 @@ namespace SolroVio
         // 計算結果の分、お客を生成
         public void AddOffLineAccumulatingCustomers()
         {
-            int accumulationCount = CalculateOffLineCustomerAccumalation();
+            int accumulationCount = CalculateOffLineCustomerAccumulation();
             for (int i = 0; i < accumulationCount; i++)
             {
                 Core.GetSystem<CustomerSystem>().AddRandomIDCustomer();
@@ -380,12 +380,12 @@ namespace SolroVio
                 // As with the shiba inu, the offer waits below zero until an ad is loaded.
                 if (MonoInstance<GameManager>.GetInstance().GetAdsIsLoaded())
                 {
-                    ShowAdstEvent();
+                    ShowAdsEvent();
                 }
             }
         }
 
-        public void ShowAdstEvent()
+        public void ShowAdsEvent()
         {
             MonoInstance<MainManager>.GetInstance().observerEvent.ShowAds.Notify();
 

@@ -184,7 +184,7 @@ namespace CatCafe.Tests {
         public void AdRush_TakingTheOfferBringsACustomerEveryQuarterSecondFor8Seconds() {
             using (Game game = Game.InCafe()) {
                 game.Save.playerData.Level = 2;
-                Core.GetSystem<TimeSystem>().ShowAdstEvent();   // the offer's own timer is the rule test's
+                Core.GetSystem<TimeSystem>().ShowAdsEvent();   // the offer's own timer is the rule test's
                 game.Wait(0.1f);
                 Assert.True(game.Active(AdsBtn));
 
