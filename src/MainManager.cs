@@ -334,8 +334,7 @@ public class MainManager : GameSceneManager<MainManager>
     /// <returns></returns>
     protected bool CheckNetwork()
     {
-        int temp = ConnectionStatus();
-        return temp > NotReachable;
+        return ConnectionStatus() > NotReachable;
     }
 
     /// <summary>

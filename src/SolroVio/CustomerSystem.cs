@@ -167,13 +167,10 @@ namespace SolroVio
         // お客様Prefabの読み込み
         private void LoadAllCustomerPrefabs()
         {
-            GameObject[] gameObjects = new GameObject[this.AllPresets.Count];
             for (int i = 0; i < this.AllPresets.Count; i++)
             {
                 string path = OBJECT_PATH + "Customer/" + AllPresets[i].ID.ToString();
-                gameObjects[i] = Resources.Load<GameObject>(path);
-
-                GameObject gameObject = gameObjects[i];
+                GameObject gameObject = Resources.Load<GameObject>(path);
                 CustomerPrefabs.Add(gameObject);
 
                 // オブジェクトプールに登録

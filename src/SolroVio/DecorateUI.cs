@@ -252,8 +252,7 @@ namespace SolroVio
                 bool openExcuse = mainManager.Factory.GetDecorationCondition_Excuse(currentPreset.excuse);
                 bool openClickCount = mainManager.Factory.GetDecorationCondition_ClickCount(currentPreset.clickCount);
                 // The item unlocks only when all five conditions pass.
-                bool canBuy = openPlayerLevel && openPhysical && openEloquence && openExcuse && openClickCount;
-                bool unlock = canBuy;
+                bool unlock = openPlayerLevel && openPhysical && openEloquence && openExcuse && openClickCount;
 
                 // 底色變黑
                 lockMask.gameObject.SetActive(!unlock);

@@ -35,8 +35,7 @@ namespace SolroVio
                 case ClerkSkillType.ClickAddCustomer:
                     onUsed = () =>
                     {
-                        var ui = Core.GetUI<BottomUI>();
-                        ui.ButtonClickCount += args[0];
+                        Core.GetUI<BottomUI>().ButtonClickCount += args[0];
                     };
                     onUnUsed = () =>
                     {
@@ -155,15 +154,12 @@ namespace SolroVio
             InitScale(customerObj);
             // Transform values are set before the Customer is built, so it starts at the spawn
             // point with its scale already applied.
-            var customer = new Customer(preset, customerObj, 1);
-            return customer;
+            return new Customer(preset, customerObj, 1);
         }
         public Sprite GetDecorationSprite(string fileName)
         {
             string path = $"Art/Background/{fileName}";
-            Sprite background = Resources.Load<Sprite>(path);
-
-            return background;
+            return Resources.Load<Sprite>(path);
         }
         public Clerk GetClerk(int id)
         {

@@ -70,7 +70,7 @@ namespace SolroVio {
             LoadPreset();
             SaveSystem = new SaveSystem();
             SaveSystem.LoadSaveData();
-            var newEventSystem = Instantiate(eventSystemPrefab);
+            Instantiate(eventSystemPrefab);
             advEngine = talkSystem.transform.Find("AdvEngine").GetComponent<AdvEngine>();
             advEngine.GraphicManager.gameObject.SetActive(false);
             advTalkBG = talkSystem.transform.Find("AdvEngine/UI/MessageWindowManager/TalkBG").gameObject;
@@ -415,9 +415,7 @@ namespace SolroVio {
         /// <returns></returns>
         public bool CheckTalkScenarioLabel(string scenarioLabel) {
 
-            bool find = advEngine.DataManager.IsLoadEndScenarioLabel(scenarioLabel);
-
-            return find;
+            return advEngine.DataManager.IsLoadEndScenarioLabel(scenarioLabel);
         }
 
         /// <summary>
@@ -426,11 +424,8 @@ namespace SolroVio {
         /// <param name="cgID"></param>
         /// <returns></returns>
         public bool GetCGUnlock(int cgID) {
-            var unlock = false;
             var tblName = string.Format(CG_TBLNAME, cgID);
-            unlock = (bool)GetUtageParameter(tblName);
-
-            return unlock;
+            return (bool)GetUtageParameter(tblName);
         }
 
         /// <summary>

@@ -29,9 +29,7 @@ namespace SolroVio
         public int GetHpDamage()
         {
             int lv = MonoInstance<GameManager>.GetInstance().SaveSystem.playerData.HPLevel;
-            int atk = Preset<HPPreset>.Find(lv).atk;
-
-            return atk;
+            return Preset<HPPreset>.Find(lv).atk;
         }
 
         public int GetEloquenceDamage()

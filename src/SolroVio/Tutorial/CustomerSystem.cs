@@ -132,15 +132,12 @@ namespace SolroVio.Tutorial
         // すべてのお客様Prefabをロードする
         private void LoadAllCustomerPrefabs()
         {
-            GameObject[] customerPrefabs = new GameObject[AllPresets.Count];
-
             for (int i = 0; i < AllPresets.Count; i++)
             {
                 // Each prefab is loaded by its preset ID, so CustomerPrefabs keeps the same order
                 // as AllPresets.
                 string path = $"Prefab/Customer/{AllPresets[i].ID.ToString()}";
-                customerPrefabs[i] = Resources.Load<GameObject>(path);
-                GameObject customerPrefab = customerPrefabs[i];
+                GameObject customerPrefab = Resources.Load<GameObject>(path);
 
                 CustomerPrefabs.Add(customerPrefab);
                 Singleton<ObjectPooler>.Instance.Register(customerPrefab, 0);

@@ -103,9 +103,7 @@ namespace SolroVio.Tutorial
         {
             // Loads from a Resources folder. A missing file gives a null sprite.
             string spritePath = string.Format("Art/Background/{0}", fileName);
-            Sprite decorationSprite = Resources.Load<Sprite>(spritePath);
-
-            return decorationSprite;
+            return Resources.Load<Sprite>(spritePath);
         }
 
         /// <summary>
@@ -456,9 +454,7 @@ namespace SolroVio.Tutorial
             }
 
             string spritePath = string.Format("Art/UI/BaseUI/006_Shop/{0}", fileName);
-            Sprite rewardSprite = Resources.Load<Sprite>(spritePath);
-
-            return rewardSprite;
+            return Resources.Load<Sprite>(spritePath);
         }
 
         public string GetRewardName(RewardType reward)
@@ -622,9 +618,7 @@ namespace SolroVio.Tutorial
                     break;
             }
 
-            Skill skill = new Skill(enableSkill, disableSkill);
-
-            return skill;
+            return new Skill(enableSkill, disableSkill);
         }
         #endregion
     }

@@ -57,8 +57,7 @@ namespace SolroVio.Tutorial
         public bool IsInteractable()
         {
             // GetCanvasGroup adds a CanvasGroup when none exists, so this works on any root.
-            CanvasGroup canvasGroup = GetCanvasGroup();
-            return canvasGroup.interactable;
+            return GetCanvasGroup().interactable;
         }
 
         /// <summary>
@@ -67,8 +66,7 @@ namespace SolroVio.Tutorial
         /// <param name="enable"></param>
         public void EnableInteractable(bool enable)
         {
-            CanvasGroup canvasGroup = GetCanvasGroup();
-            canvasGroup.interactable = enable;
+            GetCanvasGroup().interactable = enable;
         }
 
         /// <summary>
